@@ -675,6 +675,7 @@ namespace DarkStarsAnd
                     case "brain":
                         fieldManager.Ships.Add(new Brain(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
                         break;
+                    case "prox_mine":
                     case "holy_meat_asteroid":
                         fieldManager.Ships.Add(new ProxMine(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, "bounds", 3, maxLife, sappable, lockOn));
                         break;

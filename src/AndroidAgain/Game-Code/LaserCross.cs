@@ -154,7 +154,7 @@ namespace DarkStarsAnd
                     }
                     convertedSnapshotTaken = true;
 
-                    h = instantaneousSpeed;
+                    speed = instantaneousSpeed;
 
                     conversionSoundEffect.Play(0.15f * VolumeControl.MusicVolume, -1f, 0f);
 
@@ -163,7 +163,7 @@ namespace DarkStarsAnd
                     laserOn = false;
                     laserOpacity = 0;
                 }
-                position += h;
+                position += speed;
                 convertedRotationSpeed += convertedRotationIncrement;
                 radianHeading += convertedRotationSpeed;
             }

@@ -97,7 +97,7 @@ namespace DarkStarsAnd
             leftRightScripts = new Queue<string>();
             toggleScripts = new Queue<bool>();
 
-            dialogueFont = contentManager.Load<SpriteFont>("SpriteFonts/testFont");
+            dialogueFont = contentManager.Load<SpriteFont>("SpriteFonts/TestFont");
             CreateSpawnQueue(storyScripts);
             boxes = new Queue<TextBox>();
 

@@ -103,12 +103,12 @@ namespace DarkStarsAnd
 
 					convertedSnapshotTaken = true;
 
-					h = instantaneousSpeed;
+					speed = instantaneousSpeed;
 
 					conversionSoundEffect.Play (0.12f * VolumeControl.MusicVolume, -1f, 0f);
 				}
 
-				position += h;
+				position += speed;
 				convertedRotationSpeed += convertedRotationIncrement;
 				radianHeading += convertedRotationSpeed;
 			}
