@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace DarkStarsAnd.Tests
+{
+    // A level's field as the player meets it: ships, collisions, the Maw, the pause menu and game over.
+    public class FieldTests
+    {
+        private const string backdrop = "0;Stars/newGiantStarfield;0.5;0.5;0;2";
+        private const string noShots = ";big bullet;1;down;0.3;1";
+        private GameHarness game = GameHarness.Instance;
+
+        private PlayState Level(params string[] gameplay)
+        {
+            game.Restart();
+            return game.Play(0, gameplay.ToList(), new List<string>() { backdrop });
+        }
+
+        [Fact]
+        public void DraggingMovesTheShipWithThePointer()
+        {
+            Player player = GameHarness.Field(Level()).Player;
+            Vector2 start = player.Position;
+            game.MoveTo(new Vector2(100, 300));
+            game.Press();
+            game.Step();
+            game.MoveTo(new Vector2(160, 260));
+            game.Step();
+            game.Release();
+            game.Step();
+
+            Assert.InRange(player.Position.X - start.X, 55, 65);
+            Assert.InRange(player.Position.Y - start.Y, -45, -35);
+        }
+
+        [Fact]
+        public void ADoubleTapWithAHalfFullEnergyBarOpensTheMaw()
+        {
+            FieldManager field = GameHarness.Field(Level());
+            game.Tap(new Vector2(240, 400));
+            game.Tap(new Vector2(240, 400));
+            Assert.Empty(field.Rings);
+
+            field.Player.Energy = field.Player.MaxEnergy / 2;
+            game.Step(10);
+            game.Tap(new Vector2(240, 400));
+            game.Tap(new Vector2(240, 400));
+            Assert.Single(field.Rings);
+            Assert.Equal(1, field.MawSpawns);
+        }
+
+        [Fact]
+        public void BackInALevelOpensThePauseMenuOverTheBackdrop()
+        {
+            Level();
+            game.Key(GameHarness.BackSpace);
+            Assert.IsType<PauseState>(game.Top);
+
+            Color[] pixel = new Color[1];
+            GraphicsDevice device = game.Game.GraphicsDevice;
+            device.GetBackBufferData(new Rectangle(device.Viewport.Width / 10, device.Viewport.Height * 7 / 8, 1, 1), pixel, 0, 1);
+            Assert.NotEqual(Color.Black, pixel[0]);
+        }
+
+        [Fact]
+        public void AShipFliesAlongItsWaypointsAndLeaves()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;12,0 12,10 12,30 12,50 12,61;catmull;0;1000;10;1;true;-;true", noShots));
+            game.Step(2);
+            Ship ship = Assert.Single(field.Ships);
+            game.Step(10);
+            Assert.Equal(field.GetNode(12, 10).X, ship.Position.X, 1);
+            Assert.InRange(ship.Position.Y, field.GetNode(12, 10).Y, field.GetNode(12, 30).Y);
+
+            Assert.True(game.StepUntil(() => field.Ships.Count == 0, 40));
+        }
+
+        [Fact]
+        public void AShipThatTouchesTheShipHurtsItAndKillsItBelowHalfEnergy()
+        {
+            string asteroid = "asteroid_big;22,0 22,10 22,40 22,61;catmull;0;3000;0;1;false;-;false";
+            FieldManager field = GameHarness.Field(Level("0", asteroid, noShots, "4000", asteroid, noShots));
+            Player player = field.Player;
+            player.Energy = 30;
+            Assert.True(game.StepUntil(() => player.Energy == 0, 100));
+            Assert.True(player.IsAlive);
+            Assert.Equal(30, FieldManager.ScoreList[1]);
+            Assert.Equal(30, GameHarness.Field<List<DyingSoul>>(field, "dyingSouls").Count);
+
+            Assert.True(game.StepUntil(() => !player.IsAlive, 200));
+        }
+
+        [Fact]
+        public void AConvertedShipThatFliesIntoAnotherBlowsItUpAndTheExplosionsVanish()
+        {
+            string kite = "royal_kite;22,0 22,20 22,22 22,61;fixed;0;4000;10;1;true;-;true";
+            FieldManager field = GameHarness.Field(Level("0", kite, noShots, "0", kite, noShots));
+            game.Step(6);
+            Ship converted = field.Ships[0];
+            Ship other = field.Ships[1];
+            converted.Life = 0;
+
+            Assert.True(game.StepUntil(() => other.IsExploding, 20));
+            Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count > 0, 40));
+            Assert.True(game.StepUntil(() => !field.Ships.Contains(other), 100));
+            Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count == 0, 100));
+        }
+
+        [Fact]
+        public void AShipFlashesItsGunsColourBeforeItFires()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;22,0 22,10 22,12 22,14 22,61;fixed;0;3000;10;1;true;-;true", "1500;pinkball;1;down;0.3;1"));
+            game.Step(16);
+            ParticleEngine flash = GameHarness.Field<ParticleEngine>(field.Ships[0], "muzzleFlash");
+            Assert.Equal(Color.HotPink, GameHarness.Field<Color>(flash, "color"));
+            Assert.NotEmpty(GameHarness.Field<List<Vector2>>(flash, "positions"));
+            Assert.Empty(field.Bullets);
+
+            game.Step(16);
+            Assert.NotEmpty(field.Bullets);
+        }
+
+        [Fact]
+        public void AConvertedBrainIsBrainDeadBlowsUpAndCountsForTheSave()
+        {
+            PlayState play = Level("0", "samurai_brain;22,0 22,10 22,12 22,14 22,61;fixed;0;8000;40;1;true;-;true", noShots);
+            FieldManager field = GameHarness.Field(play);
+            game.Step(4);
+            Assert.IsType<Brain>(field.Ships[0]);
+            field.Ships[0].Life = 0;
+
+            Assert.True(game.StepUntil(() => play.BrainDead, 10));
+            Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count > 0, 20));
+            Assert.True(game.StepUntil(() => ScriptParser.RetrieveLine(4).StartsWith("1"), 400));
+        }
+
+        [Fact]
+        public void GameOverShowsTheSkullsAndBlessYouThenRestartsTheLevel()
+        {
+            PlayState play = Level();
+            GameHarness.Field(play).Player.IsAlive = false;
+            Assert.True(game.StepUntil(() => game.Top is GameOverState, 100));
+            Assert.NotEmpty(GameHarness.Field<List<Skull>>(game.Top, "skulls"));
+
+            Assert.True(game.StepUntil(() => game.Top is PlayState && game.Top != play, 100));
+        }
+    }
+}

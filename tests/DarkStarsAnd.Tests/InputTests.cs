@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace DarkStarsAnd.Tests
+{
+    public class InputTests
+    {
+        private GameHarness game = GameHarness.Instance;
+        private InputTranslator translator = new InputTranslator();
+        private GamePadState noPad = new GamePadState();
+
+        private List<InputSnapshot> Frame(bool mouseDown, int ms = 50, KeyboardState keys = default, GamePadState pad = default)
+        {
+            MouseState mouse = new MouseState(30, 40, 0, mouseDown ? ButtonState.Pressed : ButtonState.Released,
+                ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            translator.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(ms)), new TouchCollection(new TouchLocation[0]), mouse, keys, pad);
+            return translator.InputSnapshots;
+        }
+
+        private static bool Has(InputSnapshot.TranslatedInput input, List<InputSnapshot> snapshots)
+        {
+            return InputTranslator.Contains(input, snapshots);
+        }
+
+        [Fact]
+        public void APressStartsHoldsAndEndsInATapAtItsLocation()
+        {
+            List<InputSnapshot> down = Frame(true);
+            Assert.True(Has(InputSnapshot.TranslatedInput.TouchDown, down));
+            Assert.Equal(new Vector2(30, 40), down[0].Loc);
+            Assert.True(Has(InputSnapshot.TranslatedInput.TouchHold, Frame(true)));
+            List<InputSnapshot> up = Frame(false);
+            Assert.True(Has(InputSnapshot.TranslatedInput.Tap, up));
+            Assert.False(Has(InputSnapshot.TranslatedInput.Maw, up));
+            Assert.Empty(Frame(false));
+        }
+
+        [Fact]
+        public void ASecondTapWithin400MsIsTheMawAndALaterOneIsNot()
+        {
+            Frame(true);
+            Frame(false);
+            Frame(true, 100);
+            Assert.True(Has(InputSnapshot.TranslatedInput.Maw, Frame(false, 100)));
+
+            Frame(true, 300);
+            Assert.False(Has(InputSnapshot.TranslatedInput.Maw, Frame(false, 300)));
+        }
+
+        [Fact]
+        public void BackComesFromThePadsBackButtonOrBackspaceOncePerPress()
+        {
+            GamePadState back = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.Back), new GamePadDPad());
+            Assert.True(Has(InputSnapshot.TranslatedInput.Back, Frame(false, pad: back)));
+            Assert.False(Has(InputSnapshot.TranslatedInput.Back, Frame(false, pad: back)));
+            Frame(false);
+
+            KeyboardState backspace = new KeyboardState(Keys.Back);
+            Assert.True(Has(InputSnapshot.TranslatedInput.Back, Frame(false, keys: backspace)));
+            Assert.False(Has(InputSnapshot.TranslatedInput.Back, Frame(false, keys: backspace)));
+        }
+
+        [Fact]
+        public void EnterCountsWhenReleased()
+        {
+            Assert.False(Has(InputSnapshot.TranslatedInput.EnterReleased, Frame(false, keys: new KeyboardState(Keys.Enter))));
+            Assert.True(Has(InputSnapshot.TranslatedInput.EnterReleased, Frame(false)));
+        }
+    }
+}

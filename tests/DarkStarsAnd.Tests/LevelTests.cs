@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace DarkStarsAnd.Tests
+{
+    public class LevelTests
+    {
+        private GameHarness game = GameHarness.Instance;
+
+        private static List<string> Script(int level, string kind)
+        {
+            return ScriptParser.ReadFile("DarkStarsAnd.Resources.level" + level + kind + ".txt");
+        }
+
+        [Fact]
+        public void EveryShipLineOfEveryLevelBuildsAndFiresItsBullets()
+        {
+            for (int level = 1; level <= 12; level++)
+            {
+                game.Restart();
+                FieldManager field = GameHarness.Field(game.Play(level - 1, new List<string>()));
+                ShipFactory factory = GameHarness.Field<ShipFactory>(field, "shipFactory");
+                BulletFactory bullets = GameHarness.Field<BulletFactory>(factory, "bulletFactory");
+                List<string> lines = Script(level, "Gameplay");
+                for (int i = 0; i < lines.Count; i += 3)
+                {
+                    int count = field.Ships.Count;
+                    factory.BuildShip(lines[i + 1], lines[i + 2]);
+                    Assert.True(field.Ships.Count == count + 1, "level " + level + ": " + lines[i + 1]);
+                    bullets.FireBullet(ScriptParser.AnalyzeParagraph(lines[i + 2], ';'), field.Ships[count]);
+                }
+                game.Step(3);
+                Assert.NotEmpty(field.Bullets.Cast<object>().Concat(field.LaserCannons));
+            }
+        }
+
+        [Fact]
+        public void TheLevelSelectShowsEachUnlockedLevelsDescription()
+        {
+            game.Restart();
+            Assert.Equal(12, ScriptParser.ReadFile("DarkStarsAnd.Resources.LevelDescriptions.txt").Count);
+            GameState select = game.Push(new NewLevelSelectState(game.Game, new List<bool>() { false, false }), false);
+            List<LevelSelectButton> buttons = GameHarness.Field<List<LevelSelectButton>>(select, "levelButtons");
+            Assert.False(buttons[0].Locked);
+            Assert.True(buttons[1].Locked);
+        }
+
+        [Fact]
+        public void TheLevelSelectsCandlesFlicker()
+        {
+            game.Restart();
+            GameState select = game.Push(new NewLevelSelectState(game.Game, new List<bool>() { false, false }), false);
+            Animation candle = GameHarness.Field<Animation>(select, "candle1Flicker");
+            HashSet<int> frames = new HashSet<int>();
+            for (int i = 0; i < 15; i++)
+            {
+                game.Step();
+                frames.Add(GameHarness.Field<int>(candle, "currentFrame"));
+            }
+            Assert.Equal(new HashSet<int>() { 0, 1, 2, 3 }, frames);
+            Assert.False(candle.Finished);
+        }
+
+        // each level, started from the level select and flown through untouchable, spawns its ships, fires,
+        // shows its backdrop and its dialogue, then saves and goes back to the level select (the twelfth on to the epilogue)
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(7)]
+        [InlineData(8)]
+        [InlineData(9)]
+        [InlineData(10)]
+        [InlineData(11)]
+        [InlineData(12)]
+        public void EachLevelPlaysThroughToItsEnd(int level)
+        {
+            game.Restart();
+            ScriptParser.ReplaceLine(1, "1 1 1 1 1 1 1 1 1 1 1 1");
+            ScriptParser.ReplaceLine(8, "on");
+            PlayState play = StartFromTheLevelSelect(level);
+            int mostShips = 0, mostBullets = 0;
+            int dialogues = PlayThrough(play, false, (ships, bullets) =>
+            {
+                mostShips = System.Math.Max(mostShips, ships);
+                mostBullets = System.Math.Max(mostBullets, bullets);
+            });
+
+            Assert.True(mostShips > 0 && mostBullets > 0 && dialogues > 0, "ships " + mostShips + ", bullets " + mostBullets + ", dialogues " + dialogues);
+            Assert.NotEmpty(GameHarness.Field<System.Collections.IList>(GameHarness.Field<CelestialObjectsManager>(play, "spaceManager"), "objects"));
+            Assert.IsType(level == 12 ? typeof(PostGameState) : typeof(NewLevelSelectState), game.Top);
+        }
+
+        [Fact]
+        public void FinishingLevelOneUnlocksLevelTwoAndShowsItsSoulScore()
+        {
+            game.Restart();
+            PlayState play = StartFromTheLevelSelect(1);
+            PlayThrough(play, true, (ships, bullets) => { });
+            int score = FieldManager.TotalScore;
+
+            Assert.True(score > 0);
+            GameState select = game.Top;
+            Assert.False(GameHarness.Field<List<LevelSelectButton>>(select, "levelButtons")[1].Locked);
+            Assert.Equal(score.ToString(), GameHarness.Field<List<string>>(select, "levelScores")[0]);
+        }
+
+        private PlayState StartFromTheLevelSelect(int level)
+        {
+            game.Push(new NewLevelSelectState(game.Game, new List<bool>() { false, false }), false);
+            for (int i = 1; i < level; i++)
+            {
+                game.Tap(new Vector2(480 * 0.86f, 276)); // the right arrow
+                game.Step(40, 16);
+            }
+            game.Tap(new Vector2(240, 276));
+            Assert.True(game.StepUntil(() => game.Top is PlayState, 100));
+            PlayState play = (PlayState)game.Top;
+            GameHarness.Field(play).Player.GodMode = true;
+            return play;
+        }
+
+        // flies the level untouchable, taps through its dialogue and its end; chasing, the ship keeps
+        // close above the first ship on the screen to drain it. Returns the dialogue boxes seen.
+        private int PlayThrough(PlayState play, bool chasing, System.Action<int, int> watch)
+        {
+            FieldManager field = GameHarness.Field(play);
+            int dialogues = 0;
+            for (int frame = 0; frame < 4000 && !(game.Top is NewLevelSelectState || game.Top is PostGameState); frame++)
+            {
+                if (game.Top is DialogueState)
+                {
+                    dialogues++;
+                    game.Tap(new Vector2(240, 400));
+                    game.Tap(new Vector2(240, 400));
+                    continue;
+                }
+                if (GameHarness.Field<float>(play, "msSinceCompleted") > 2500)
+                {
+                    game.Tap(new Vector2(240, 400));
+                    continue;
+                }
+                Ship prey = field.Ships.FirstOrDefault(s => s.IsOnScreen && s.Life > 0);
+                if (chasing && prey != null)
+                {
+                    field.Player.Position = prey.Position + new Vector2(0, 60);
+                }
+                game.Step();
+                watch(field.Ships.Count, field.Bullets.Count);
+            }
+            return dialogues;
+        }
+    }
+}
