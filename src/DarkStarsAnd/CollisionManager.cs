@@ -6,16 +6,48 @@ namespace DarkStarsAnd
 {
     static class CollisionManager
     {
-        // the box's outline, walked clockwise from its top left corner, in that many straight segments
+        // the box's outline in that many straight segments: with four or more each side is split evenly into
+        // a share of them by its length, with fewer the outline is cut into equal runs joined straight
         public static Line[] GenerateBoundLines(Texture2D sprite, Rectangle box, int segments)
         {
+            Vector2[] corners = { new Vector2(box.Left, box.Top), new Vector2(box.Right, box.Top), new Vector2(box.Right, box.Bottom), new Vector2(box.Left, box.Bottom) };
             float perimeter = 2 * (box.Width + box.Height);
             Line[] lines = new Line[segments];
-            for (int i = 0; i < segments; i++)
+            if (segments < 4)
             {
-                Vector2 a = PointOnOutline(box, perimeter * i / segments);
-                Vector2 b = PointOnOutline(box, perimeter * (i + 1) / segments);
-                lines[i] = MakeLine(box, a, b);
+                for (int i = 0; i < segments; i++)
+                {
+                    lines[i] = MakeLine(box, PointOnOutline(corners, perimeter * i / segments), PointOnOutline(corners, perimeter * (i + 1) / segments));
+                }
+                return lines;
+            }
+            int[] counts = new int[4];
+            for (int side = 0; side < 4; side++)
+            {
+                counts[side] = 1;
+            }
+            for (int extra = 4; extra < segments; extra++)
+            {
+                // the next segment goes to the side whose segments are longest
+                int longest = 0;
+                for (int side = 1; side < 4; side++)
+                {
+                    if (Length(corners, side) / counts[side] > Length(corners, longest) / counts[longest])
+                    {
+                        longest = side;
+                    }
+                }
+                counts[longest]++;
+            }
+            int n = 0;
+            for (int side = 0; side < 4; side++)
+            {
+                Vector2 a = corners[side];
+                Vector2 b = corners[(side + 1) % 4];
+                for (int i = 0; i < counts[side]; i++)
+                {
+                    lines[n++] = MakeLine(box, Vector2.Lerp(a, b, i / (float)counts[side]), Vector2.Lerp(a, b, (i + 1) / (float)counts[side]));
+                }
             }
             return lines;
         }
@@ -76,7 +108,7 @@ namespace DarkStarsAnd
             float width = rect.Width * cos + rect.Height * sin;
             float height = rect.Width * sin + rect.Height * cos;
             Vector2 centre = new Vector2(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
-            return new Rectangle((int)(centre.X - width / 2f), (int)(centre.Y - height / 2f), (int)Math.Ceiling(width), (int)Math.Ceiling(height));
+            return new Rectangle((int)Math.Round(centre.X - width / 2f), (int)Math.Round(centre.Y - height / 2f), (int)Math.Round(width), (int)Math.Round(height));
         }
 
         private static Line MakeLine(Rectangle box, Vector2 a, Vector2 b)
@@ -88,24 +120,20 @@ namespace DarkStarsAnd
             return line;
         }
 
-        private static Vector2 PointOnOutline(Rectangle box, float distance)
+        private static float Length(Vector2[] corners, int side)
         {
-            if (distance <= box.Width)
+            return Vector2.Distance(corners[side], corners[(side + 1) % 4]);
+        }
+
+        private static Vector2 PointOnOutline(Vector2[] corners, float distance)
+        {
+            int side = 0;
+            while (side < 3 && distance > Length(corners, side))
             {
-                return new Vector2(box.Left + distance, box.Top);
+                distance -= Length(corners, side);
+                side++;
             }
-            distance -= box.Width;
-            if (distance <= box.Height)
-            {
-                return new Vector2(box.Right, box.Top + distance);
-            }
-            distance -= box.Height;
-            if (distance <= box.Width)
-            {
-                return new Vector2(box.Right - distance, box.Bottom);
-            }
-            distance -= box.Width;
-            return new Vector2(box.Left, box.Bottom - distance);
+            return Vector2.Lerp(corners[side], corners[(side + 1) % 4], distance / Length(corners, side));
         }
 
         private static float Cross(Vector2 a, Vector2 b)

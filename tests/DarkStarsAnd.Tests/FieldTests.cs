@@ -81,7 +81,7 @@ namespace DarkStarsAnd.Tests
         [Fact]
         public void AShipThatTouchesTheShipHurtsItAndKillsItBelowHalfEnergy()
         {
-            string asteroid = "asteroid_big;22,0 22,10 22,40 22,61;catmull;0;3000;0;1;false;-;false";
+            string asteroid = "asteroid_small;23,0 23,10 23,40 23,61;catmull;0;3000;0;1;false;-;false";
             FieldManager field = GameHarness.Field(Level("0", asteroid, noShots, "4000", asteroid, noShots));
             Player player = field.Player;
             player.Energy = 30;
@@ -132,8 +132,8 @@ namespace DarkStarsAnd.Tests
             Assert.IsType<Brain>(field.Ships[0]);
             field.Ships[0].Life = 0;
 
-            Assert.True(game.StepUntil(() => play.BrainDead, 10));
-            Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count > 0, 20));
+            Assert.True(game.StepUntil(() => play.BrainDead, 10, 16));
+            Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count > 0, 40, 16));
             Assert.True(game.StepUntil(() => ScriptParser.RetrieveLine(4).StartsWith("1"), 400));
         }
 

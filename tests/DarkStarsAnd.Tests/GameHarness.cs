@@ -56,6 +56,13 @@ namespace DarkStarsAnd.Tests
             FirstState = StateManager.GetState();
             platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
             pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+            // shown as Game.Run shows it; a window manager would then give it the keyboard
+            SDL_ShowWindow(Game.Window.Handle);
+            System.Threading.Thread.Sleep(200);
+            pumpEvents.Invoke(platform, null);
+            SDL_SetWindowInputFocus(Game.Window.Handle);
+            System.Threading.Thread.Sleep(100);
+            pumpEvents.Invoke(platform, null);
         }
 
         // back to a new player's save and the main menu (its first-run notice already shown)
@@ -107,11 +114,11 @@ namespace DarkStarsAnd.Tests
         }
 
         // steps until the condition holds, at most that many frames
-        public bool StepUntil(Func<bool> condition, int frames)
+        public bool StepUntil(Func<bool> condition, int frames, int ms = 50)
         {
             for (int i = 0; i < frames && !condition(); i++)
             {
-                Step();
+                Step(1, ms);
             }
             return condition();
         }
@@ -160,6 +167,10 @@ namespace DarkStarsAnd.Tests
             Step();
         }
 
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern void SDL_ShowWindow(IntPtr window);
+        [DllImport("libSDL2-2.0.so.0")]
+        private static extern int SDL_SetWindowInputFocus(IntPtr window);
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
         [DllImport("libX11.so.6")]

@@ -335,7 +335,7 @@ namespace DarkStarsAnd
                 
                 int tempIndex = i;
 
-                levelButtons.Add(new LevelSelectButton(buttonPos, levelPreviewsList[i - 1], 1.0f, new Vector2(1.5f * resScale, 1.5f * resScale), tempIndex, levelLocksBoolList[i - 1])); 
+                levelButtons.Add(new LevelSelectButton(buttonPos, levelPreviewsList[i - 1], 1.0f, new Vector2(1.5f * resScale, 1.5f * resScale), tempIndex, !levelLocksBoolList[i - 1])); 
             }
 
             indexFromButton = 0;
