@@ -102,14 +102,19 @@ namespace DarkStarsAnd.Tests
             return Field<FieldManager>(play, "fieldManager");
         }
 
-        public void Step(int frames = 1, int ms = 50)
+        // software GL draws slowly: a long run may draw only some of its frames
+        public void Step(int frames = 1, int ms = 50, bool draw = true)
         {
             for (int i = 0; i < frames; i++)
             {
                 pumpEvents.Invoke(platform, null);
+                FrameworkDispatcher.Update();
                 total += TimeSpan.FromMilliseconds(ms);
                 StateManager.Update(new GameTime(total, TimeSpan.FromMilliseconds(ms)));
-                StateManager.Draw(GameServices.GetService<SpriteBatch>());
+                if (draw)
+                {
+                    StateManager.Draw(GameServices.GetService<SpriteBatch>());
+                }
             }
         }
 

@@ -65,10 +65,15 @@ namespace DarkStarsAnd.Tests
         }
 
         [Fact]
-        public void EnterCountsWhenReleased()
+        public void PauseAndEscapeCountOncePerPressAndEnterWhenReleased()
         {
-            Assert.False(Has(InputSnapshot.TranslatedInput.EnterReleased, Frame(false, keys: new KeyboardState(Keys.Enter))));
-            Assert.True(Has(InputSnapshot.TranslatedInput.EnterReleased, Frame(false)));
+            List<InputSnapshot> keys = Frame(false, keys: new KeyboardState(Keys.P, Keys.Escape, Keys.Enter));
+            Assert.True(Has(InputSnapshot.TranslatedInput.Pause, keys));
+            Assert.True(Has(InputSnapshot.TranslatedInput.Escape, keys));
+            Assert.False(Has(InputSnapshot.TranslatedInput.EnterReleased, keys));
+            List<InputSnapshot> released = Frame(false);
+            Assert.True(Has(InputSnapshot.TranslatedInput.EnterReleased, released));
+            Assert.False(Has(InputSnapshot.TranslatedInput.Pause, released));
         }
     }
 }

@@ -150,7 +150,7 @@ namespace DarkStarsAnd.Tests
                 {
                     field.Player.Position = prey.Position + new Vector2(0, 60);
                 }
-                game.Step();
+                game.Step(1, 50, frame % 10 == 0);
                 watch(field.Ships.Count, field.Bullets.Count);
             }
             return dialogues;
