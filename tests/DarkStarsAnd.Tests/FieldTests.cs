@@ -58,11 +58,7 @@ namespace DarkStarsAnd.Tests
             Level();
             game.Key(GameHarness.BackSpace);
             Assert.IsType<PauseState>(game.Top);
-
-            Color[] pixel = new Color[1];
-            GraphicsDevice device = game.Game.GraphicsDevice;
-            device.GetBackBufferData(new Rectangle(device.Viewport.Width / 10, device.Viewport.Height * 7 / 8, 1, 1), pixel, 0, 1);
-            Assert.NotEqual(Color.Black, pixel[0]);
+            Assert.NotEqual(Color.Black, game.Pixel(0.1f, 0.875f));
         }
 
         [Fact]

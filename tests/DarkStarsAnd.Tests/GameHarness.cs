@@ -128,6 +128,15 @@ namespace DarkStarsAnd.Tests
             return condition();
         }
 
+        // the colour on the screen at a share of the window's width and height
+        public Color Pixel(float x, float y)
+        {
+            Color[] pixel = new Color[1];
+            GraphicsDevice device = Game.GraphicsDevice;
+            device.GetBackBufferData(new Rectangle((int)(device.Viewport.Width * x), (int)(device.Viewport.Height * y), 1, 1), pixel, 0, 1);
+            return pixel[0];
+        }
+
         #region The player's hands
         // a point of the play window, in the window's pixels on the screen
         public void MoveTo(Vector2 playPoint)

@@ -11,7 +11,6 @@ namespace DarkStarsAnd.Tests
     {
         private GameHarness game = GameHarness.Instance;
         private InputTranslator translator = new InputTranslator();
-        private GamePadState noPad = new GamePadState();
 
         private List<InputSnapshot> Frame(bool mouseDown, int ms = 50, KeyboardState keys = default, GamePadState pad = default)
         {

@@ -8,6 +8,7 @@ namespace DarkStarsAnd.Tests
     public class LevelTests
     {
         private GameHarness game = GameHarness.Instance;
+        private Color underDialogue = Color.Black;
 
         private static List<string> Script(int level, string kind)
         {
@@ -92,8 +93,17 @@ namespace DarkStarsAnd.Tests
             });
 
             Assert.True(mostShips > 0 && mostBullets > 0 && dialogues > 0, "ships " + mostShips + ", bullets " + mostBullets + ", dialogues " + dialogues);
+            Assert.NotEqual(Color.Black, underDialogue);
             Assert.NotEmpty(GameHarness.Field<System.Collections.IList>(GameHarness.Field<CelestialObjectsManager>(play, "spaceManager"), "objects"));
             Assert.IsType(level == 12 ? typeof(PostGameState) : typeof(NewLevelSelectState), game.Top);
+            if (level == 12)
+            {
+                for (int i = 0; i < 15; i++)
+                {
+                    game.Tap(new Vector2(240, 400));
+                }
+                Assert.True(game.StepUntil(() => game.Top is CreditsState, 100));
+            }
         }
 
         [Fact]
@@ -137,6 +147,7 @@ namespace DarkStarsAnd.Tests
                 {
                     dialogues++;
                     game.Tap(new Vector2(240, 400));
+                    underDialogue = game.Pixel(0.1f, 0.2f);
                     game.Tap(new Vector2(240, 400));
                     continue;
                 }
