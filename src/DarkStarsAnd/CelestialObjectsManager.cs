@@ -19,9 +19,7 @@ namespace DarkStarsAnd
             public float Scale;
         }
 
-        private GameState state;
         private SpriteBatch spriteBatch;
-        private GraphicsDevice graphicsDevice;
         private MyStopwatch stopWatch;
         private ContentManager contentManager;
         private Queue<List<string>> objectScripts;
@@ -33,9 +31,7 @@ namespace DarkStarsAnd
         public CelestialObjectsManager(GameState newState, SpriteBatch newSpriteBatch, GraphicsDevice newGraphicsDevice, MyStopwatch newStopWatch,
             ContentManager newContentManager, List<string> newBackgroundScripts)
         {
-            state = newState;
             spriteBatch = newSpriteBatch;
-            graphicsDevice = newGraphicsDevice;
             stopWatch = newStopWatch;
             contentManager = newContentManager;
             _width = Resolution.PlayWindowWidth;

@@ -116,25 +116,29 @@ namespace DarkStarsAnd
         // levelIndex counts from 0: keeps the level's best soul score and its maw score, unlocks the next level
         public static void SaveToFile(int levelIndex, int soulScore, int mawScore)
         {
-            List<int> locks = ParseToIntList(RetrieveLine(1));
-            List<int> soulScores = ParseToIntList(RetrieveLine(2));
-            List<int> mawScores = ParseToIntList(RetrieveLine(3));
+            List<string> lines = ReadSave();
+            List<int> locks = ParseToIntList(lines[0]);
+            List<int> soulScores = ParseToIntList(lines[1]);
+            List<int> mawScores = ParseToIntList(lines[2]);
             if (levelIndex + 1 < locks.Count)
             {
                 locks[levelIndex + 1] = 1;
             }
             soulScores[levelIndex] = Math.Max(soulScores[levelIndex], soulScore);
             mawScores[levelIndex] = mawScore;
-            ReplaceLine(1, string.Join(" ", locks));
-            ReplaceLine(2, string.Join(" ", soulScores));
-            ReplaceLine(3, string.Join(" ", mawScores));
+            lines[0] = string.Join(" ", locks);
+            lines[1] = string.Join(" ", soulScores);
+            lines[2] = string.Join(" ", mawScores);
+            WriteSave(lines);
         }
 
         public static void IncrementBrainCount(int levelIndex)
         {
-            List<int> brains = ParseToIntList(RetrieveLine(4));
+            List<string> lines = ReadSave();
+            List<int> brains = ParseToIntList(lines[3]);
             brains[levelIndex]++;
-            ReplaceLine(4, string.Join(" ", brains));
+            lines[3] = string.Join(" ", brains);
+            WriteSave(lines);
         }
 
         private static List<string> ReadSave()
