@@ -132,11 +132,12 @@ namespace DarkStarsAnd
             WriteSave(lines);
         }
 
+        // a level holds one brain: killing it again on a replay counts it once
         public static void IncrementBrainCount(int levelIndex)
         {
             List<string> lines = ReadSave();
             List<int> brains = ParseToIntList(lines[3]);
-            brains[levelIndex]++;
+            brains[levelIndex] = 1;
             lines[3] = string.Join(" ", brains);
             WriteSave(lines);
         }
