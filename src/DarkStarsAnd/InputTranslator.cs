@@ -13,6 +13,7 @@ namespace DarkStarsAnd
 
         private List<InputSnapshot> inputSnapshots;
         private bool wasTouching;
+        private bool heldAtStart;
         private Vector2 loc;
         private float msSinceTap;
         private KeyboardState oldKeyState;
@@ -28,9 +29,9 @@ namespace DarkStarsAnd
             TouchPanel.EnableMouseTouchPoint = true;
             inputSnapshots = new List<InputSnapshot>();
             msSinceTap = msDoubleTapLimit;
-            // what is already held when a state starts is not a new press in it
+            // a press already held when a state starts gives a drag start in it, but its release is no tap
             MouseState mouse = Mouse.GetState();
-            wasTouching = TouchPanel.GetState().Count > 0 || mouse.LeftButton == ButtonState.Pressed;
+            heldAtStart = TouchPanel.GetState().Count > 0 || mouse.LeftButton == ButtonState.Pressed;
             loc = new Vector2(mouse.X, mouse.Y);
             oldKeyState = Keyboard.GetState();
             oldPadState = GamePad.GetState(PlayerIndex.One);
@@ -73,7 +74,7 @@ namespace DarkStarsAnd
             {
                 inputSnapshots.Add(new InputSnapshot(InputSnapshot.TranslatedInput.TouchHold, loc));
             }
-            else if (wasTouching)
+            else if (wasTouching && !heldAtStart)
             {
                 inputSnapshots.Add(new InputSnapshot(InputSnapshot.TranslatedInput.Tap, loc));
                 if (msSinceTap < msDoubleTapLimit)
@@ -83,6 +84,7 @@ namespace DarkStarsAnd
                 msSinceTap = 0;
             }
             wasTouching = touching;
+            heldAtStart = heldAtStart && touching;
 
             if ((padState.Buttons.Back == ButtonState.Pressed && oldPadState.Buttons.Back == ButtonState.Released) || Pressed(Keys.Back, keyState))
             {

@@ -19,21 +19,46 @@ namespace DarkStarsAnd.Tests
             return game.Play(0, gameplay.ToList(), new List<string>() { backdrop });
         }
 
+        // a finger held down through game over moves the restarted ship only by its movement from then on
         [Fact]
-        public void DraggingMovesTheShipWithThePointer()
+        public void DraggingMovesTheShipWithThePointerAlsoWhenHeldThroughARestart()
         {
-            Player player = GameHarness.Field(Level()).Player;
+            PlayState play = Level();
+            Player player = GameHarness.Field(play).Player;
             Vector2 start = player.Position;
             game.MoveTo(new Vector2(100, 300));
             game.Press();
             game.Step();
             game.MoveTo(new Vector2(160, 260));
             game.Step();
-            game.Release();
-            game.Step();
-
             Assert.InRange(player.Position.X - start.X, 55, 65);
             Assert.InRange(player.Position.Y - start.Y, -45, -35);
+
+            player.IsAlive = false;
+            Assert.True(game.StepUntil(() => game.Top is PlayState && game.Top != play, 100));
+            player = GameHarness.Field((PlayState)game.Top).Player;
+            start = player.Position;
+            game.Step();
+            game.MoveTo(new Vector2(190, 240));
+            game.Step();
+            game.Release();
+            game.Step();
+            Assert.InRange(player.Position.X - start.X, 25, 35);
+            Assert.InRange(player.Position.Y - start.Y, -25, -15);
+        }
+
+        [Fact]
+        public void FullEnergyBarsEndAtTheTopOfTheirContainers()
+        {
+            Player player = GameHarness.Field(Level()).Player;
+            player.Energy = player.MaxEnergy;
+            player.MawEnergy = player.MaxMawEnergy;
+            game.Step(30); // past the fade from black
+
+            Assert.True(game.Pixel(0.01f, 0.6f).G > 205); // the bars just under the containers' tops
+            Assert.True(game.Pixel(0.99f, 0.6f).B < 50);
+            Assert.True(game.Pixel(0.01f, 0.55f).G < 100); // and nothing above them
+            Assert.True(game.Pixel(0.99f, 0.55f).R < 100);
         }
 
         [Fact]
@@ -103,6 +128,21 @@ namespace DarkStarsAnd.Tests
             Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count > 0, 40));
             Assert.True(game.StepUntil(() => !field.Ships.Contains(other), 100));
             Assert.True(game.StepUntil(() => field.ExplosionAnimations.Count == 0, 100));
+        }
+
+        [Fact]
+        public void AConvertedShipIsDrawnTintedRed()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;22,0 22,20 22,22 22,61;fixed;0;4000;10;1;true;-;true", noShots));
+            game.Step(6);
+            Ship ship = field.Ships[0];
+            Color before = game.Pixel((ship.Position.X + 20) / 480, ship.Position.Y / 800);
+            ship.Life = 0;
+            game.Step(20);
+            Color after = game.Pixel((ship.Position.X + 20) / 480, ship.Position.Y / 800); // beside its halo
+
+            Assert.True(before.B > before.R, before.ToString());
+            Assert.True(after.R > 150 && after.G < 100 && after.B < 100, after.ToString());
         }
 
         [Fact]

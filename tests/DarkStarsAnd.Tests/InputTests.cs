@@ -39,6 +39,19 @@ namespace DarkStarsAnd.Tests
         }
 
         [Fact]
+        public void APressHeldWhenAStateStartsStartsADragThereButEndsInNoTap()
+        {
+            game.Press();
+            game.Step();
+            translator = new InputTranslator();
+            game.Release();
+            game.Step();
+
+            Assert.True(Has(InputSnapshot.TranslatedInput.TouchDown, Frame(true)));
+            Assert.Empty(Frame(false));
+        }
+
+        [Fact]
         public void ASecondTapWithin400MsIsTheMawAndALaterOneIsNot()
         {
             Frame(true);

@@ -49,6 +49,20 @@ namespace DarkStarsAnd.Tests
         }
 
         [Fact]
+        public void ALockedLevelsPreviewIsGrayAndAnUnlockedOneInColour()
+        {
+            game.Restart();
+            game.Push(new NewLevelSelectState(game.Game, new List<bool>() { false, false }), false);
+            Color unlocked = game.Pixel(0.5f, 0.3f);
+            game.Tap(new Vector2(480 * 0.86f, 276)); // the right arrow, to locked level 2
+            game.Step(40, 16);
+            Color locked = game.Pixel(0.5f, 0.3f);
+
+            Assert.True(unlocked.R - unlocked.B > 30, unlocked.ToString());
+            Assert.True(System.Math.Abs(locked.R - locked.G) < 12 && System.Math.Abs(locked.G - locked.B) < 12 && locked.R > 100, locked.ToString());
+        }
+
+        [Fact]
         public void TheLevelSelectsCandlesFlicker()
         {
             game.Restart();

@@ -1,15 +1,16 @@
 #!/usr/bin/env python3
 # Writes TintShader.xnb, GrayscaleShader.xnb and MosaicShader.xnb next to this script.
-# Why: mgfxc (the .fx compiler) needs Windows, so these placeholder effects are written by hand as
+# Why: mgfxc (the .fx compiler) needs Windows, so these effects are written by hand as
 # ready XNB files (MonoGame 3.8.3, DesktopGL/OpenGL, MGFX version 10) and Content.mgcb copies them.
-# Each is one technique with one pixel-shader-only pass (SpriteBatch's vertex shader stays bound)
-# that draws the sprite unchanged: gl_FragColor = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor,
-# with the effect parameter "Texture" bound to sampler ps_s0. Each file gets its own effect key
-# (MonoGame caches effects by key). Layout: see /work/shared/NOTES.md and MonoGame's Effect.ReadEffect.
+# Each is one technique with one pixel-shader-only pass (SpriteBatch's vertex shader stays bound),
+# with the effect parameter "Texture" bound to sampler ps_s0. GrayscaleShader draws the sprite in its
+# SpriteBatch colour in gray (its luminance), TintShader tinted red, both keeping its alpha; MosaicShader
+# (applied nowhere) draws it unchanged. Each file gets its own effect key (MonoGame caches effects by key).
+# Layout: MonoGame's effect reader (Microsoft.Xna.Framework.Graphics.Effect.ReadEffect).
 # Run: python3 make_effects.py
 import os, struct, zlib
 
-GLSL = b"""#ifdef GL_ES
+HEADER = b"""#ifdef GL_ES
 precision mediump float;
 precision mediump int;
 #endif
@@ -20,9 +21,14 @@ varying vec4 vTexCoord0;
 
 void main()
 {
-	gl_FragColor = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor;
-}
 """
+COLOR = b"\tvec4 color = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor;\n"
+
+GLSL = {
+    "TintShader": HEADER + COLOR + b"\tgl_FragColor = vec4(color.a, color.g * 0.3, color.b * 0.3, color.a);\n}\n",
+    "GrayscaleShader": HEADER + COLOR + b"\tfloat gray = dot(color.rgb, vec3(0.299, 0.587, 0.114));\n\tgl_FragColor = vec4(gray, gray, gray, color.a);\n}\n",
+    "MosaicShader": HEADER + b"\tgl_FragColor = texture2D(ps_s0, vTexCoord0.xy) * vFrontColor;\n}\n",
+}
 
 def s7(n):  # 7-bit encoded int (BinaryWriter)
     out = b""
@@ -40,7 +46,7 @@ def mgfx(name):
     b = b"MGFX" + bytes([10, 0]) + i32(key)            # signature, version 10, profile 0 (OpenGL), key
     b += i32(0)                                        # constant buffers
     b += i32(1)                                        # shaders
-    b += b"\x00" + i32(len(GLSL)) + GLSL               # pixel shader + GLSL text
+    b += b"\x00" + i32(len(GLSL[name])) + GLSL[name]   # pixel shader + GLSL text
     b += b"\x01" + bytes([0, 0, 0, 0]) + bstr("ps_s0") + b"\x00"  # 1 sampler: 2D, slots 0/0, no state, param 0
     b += b"\x00" + b"\x00"                             # no cbuffers, no attributes
     b += i32(1) + bytes([3, 7]) + bstr("Texture") + bstr("") + i32(0)  # param: Object/Texture, no annotations
