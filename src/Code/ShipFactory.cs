@@ -130,6 +130,7 @@ namespace DarkStarsAnd
             eldritchBrainSprite = contentManager.Load<Texture2D>("Ships/Eldritch/eldritch_brain_ship_sprite");
             eldritchSegmentSprite = contentManager.Load<Texture2D>("Ships/Eldritch/eldritch_segment_sprite");
             eldritchPillbugSprite = contentManager.Load<Texture2D>("Ships/Eldritch/eldritch_pillbug_sprite");
+            eldritchTurretSprite = contentManager.Load<Texture2D>("Ships/Eldritch/eldritch_turret_sprite");
 
             beetleSprite = contentManager.Load<Texture2D>("Ships/Royal/royal_beetle_sprite");
             rollcageSprite = contentManager.Load<Texture2D>("Ships/Royal/royal_rollcage_sprite");
@@ -137,11 +138,14 @@ namespace DarkStarsAnd
             royalBulletSprite = contentManager.Load<Texture2D>("Ships/Royal/royal_bullet_sprite");
             laserCrossSprite = contentManager.Load<Texture2D>("Ships/Royal/laser_cross_sprite");
             royalMoonSprite = contentManager.Load<Texture2D>("Ships/Royal/royal_moon_sprite");
+            royalMoonFlipSprite = contentManager.Load<Texture2D>("Ships/Royal/royal_moon_flip_sprite");
 
             meatBrainShipSprite = contentManager.Load<Texture2D>("Ships/Meat/meat_brain_ship_sprite");
             meatClawSprite = contentManager.Load<Texture2D>("Ships/Meat/meat_claw_sprite");
             meatFighterSprite = contentManager.Load<Texture2D>("Ships/Meat/meat_fighter_sprite");
             meatGiantBoneSprite = contentManager.Load<Texture2D>("Ships/Meat/meat_bone_sprite");
+            leftBoneSprite = contentManager.Load<Texture2D>("Ships/Meat/left_bone_sprite");
+            rightBoneSprite = contentManager.Load<Texture2D>("Ships/Meat/right_bone_sprite");
             giantHeadSprite = contentManager.Load<Texture2D>("Ships/Meat/skull3_sprite");
             finalBossSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss3_sprite");
             finalBossTentacleRightSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss_tent_right_sprite");
@@ -163,6 +167,7 @@ namespace DarkStarsAnd
             stationFanSprite = contentManager.Load<Texture2D>("Ships/Samurai/station_fan_sprite");
 
             transparentSprite = contentManager.Load<Texture2D>("Ships/transparent ship");
+            velociMineSprite = contentManager.Load<Texture2D>("Ships/veloci_mine_sprite");
 
             sparkSprite = contentManager.Load<Texture2D>("Ships/ember_spritesheet_2");
         }
@@ -676,6 +681,7 @@ namespace DarkStarsAnd
                         fieldManager.Ships.Add(new Brain(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
                         break;
                     case "prox_mine":
+                    case "veloci_mine":
                     case "holy_meat_asteroid":
                         fieldManager.Ships.Add(new ProxMine(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, "bounds", 3, maxLife, sappable, lockOn));
                         break;

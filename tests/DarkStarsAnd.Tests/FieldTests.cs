@@ -19,6 +19,13 @@ namespace DarkStarsAnd.Tests
             return game.Play(0, gameplay.ToList(), new List<string>() { backdrop });
         }
 
+        // the first ship fires once, as its BulletFactory fires a bullet line
+        private static void Fire(FieldManager field, string bullets)
+        {
+            BulletFactory guns = GameHarness.Field<BulletFactory>(GameHarness.Field<ShipFactory>(field, "shipFactory"), "bulletFactory");
+            guns.FireBullet(ScriptParser.AnalyzeParagraph(bullets, ';'), field.Ships[0]);
+        }
+
         // a finger held down through game over moves the restarted ship only by its movement from then on
         [Fact]
         public void DraggingMovesTheShipWithThePointerAlsoWhenHeldThroughARestart()
@@ -157,6 +164,49 @@ namespace DarkStarsAnd.Tests
 
             game.Step(16);
             Assert.NotEmpty(field.Bullets);
+        }
+
+        // a heading spray fans out up to ten degrees about the ship's heading (down here); a down bouncing laser goes down
+        [Fact]
+        public void AimedPatternsGoWhereTheyAim()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;22,0 22,10 22,12 22,14 22,61;fixed;0;3000;10;1;true;-;true", noShots));
+            game.Step(2);
+            for (int i = 0; i < 40; i++)
+            {
+                Fire(field, ";twin bullets;1;heading spray;0.2;1");
+            }
+            List<float> across = field.Bullets.Select(b => GameHarness.Field<Vector2>(b, "direction").X).ToList();
+            Assert.All(across, x => Assert.InRange(x, -0.18f, 0.18f));
+            Assert.True(across.Max() - across.Min() > 0.1f);
+
+            field.Bullets.Clear();
+            Vector2 gun = field.Ships[0].Gun;
+            Fire(field, ";red_laser;2;down bouncing laser;0.3;450");
+            game.Step(4);
+            Assert.NotEmpty(field.Bullets);
+            Assert.All(field.Bullets, b => Assert.True(b.Position.Y >= gun.Y));
+        }
+
+        // a bullet put out, as the Maw's ring puts bullets out, shrinks away and leaves the field
+        [Fact]
+        public void APutOutRevolvingOrFadingBulletShrinksAndLeavesTheField()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;22,0 22,10 22,12 22,14 22,61;fixed;0;3000;10;1;true;-;true", noShots));
+            game.Step(2);
+            Fire(field, ";bolt;40;single tracking revolver;0.2;180");
+            Fire(field, ";big bullet2;1;random fading;0.2;0.45");
+            game.Step(4);
+            List<Bullet> shots = field.Bullets.ToList();
+            Assert.Equal(2, shots.Count);
+            shots.ForEach(b => b.IsDisabled = true);
+            for (int i = 0; i < 10 && field.Bullets.Count > 0; i++)
+            {
+                List<float> scales = shots.Select(b => GameHarness.Field<float>(b, "scale")).ToList();
+                game.Step();
+                Assert.All(shots, b => Assert.True(GameHarness.Field<float>(b, "scale") <= scales[shots.IndexOf(b)]));
+            }
+            Assert.Empty(field.Bullets);
         }
 
         [Fact]

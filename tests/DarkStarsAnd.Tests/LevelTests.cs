@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace DarkStarsAnd.Tests
@@ -35,6 +36,29 @@ namespace DarkStarsAnd.Tests
                 game.Step(3);
                 Assert.NotEmpty(field.Bullets.Cast<object>().Concat(field.LaserCannons));
             }
+        }
+
+        // the ship and bullet kinds that the factories know and no level names yet
+        [Fact]
+        public void TheShipAndBulletKindsNoLevelUsesBuildFireAndDraw()
+        {
+            game.Restart();
+            FieldManager field = GameHarness.Field(game.Play(0, new List<string>()));
+            ShipFactory factory = GameHarness.Field<ShipFactory>(field, "shipFactory");
+            BulletFactory bullets = GameHarness.Field<BulletFactory>(factory, "bulletFactory");
+            foreach (string kind in new[] { "eldritch_turret", "royal_moon_flip", "left_bone", "right_bone", "veloci_mine" })
+            {
+                int count = field.Ships.Count;
+                factory.BuildShip(kind + ";22,0 22,10 22,12 22,14 22,61;fixed;0;3000;10;1;true;-;true", ";bolt;1;down;0.2;1");
+                Assert.True(field.Ships.Count == count + 1, kind);
+            }
+            Assert.IsType<ProxMine>(field.Ships[4]);
+
+            bullets.FireBullet(ScriptParser.AnalyzeParagraph(";fire;1;circle;0.2;4", ';'), field.Ships[0]);
+            bullets.FireBullet(ScriptParser.AnalyzeParagraph(";green_laser;1;circle;0.2;4", ';'), field.Ships[0]); // no sprite of its own
+            game.Step(3);
+            Assert.Equal(8, field.Bullets.Count);
+            Assert.All(field.Bullets, b => Assert.NotNull(GameHarness.Field<Texture2D>(b, "sprite")));
         }
 
         [Fact]

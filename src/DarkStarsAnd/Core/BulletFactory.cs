@@ -52,6 +52,7 @@ namespace DarkStarsAnd
             radianHeading = 0;
 
            
+            smallWhiteSprite = contentManager.Load<Texture2D>("Bullets/small_white_sprite");
             twinBulletSprite = contentManager.Load<Texture2D>("Bullets/twin_bullets_sprite");
 
             greenLaserSegmentSprite = contentManager.Load<Texture2D>("Bullets/green_laser_segment");
@@ -68,6 +69,7 @@ namespace DarkStarsAnd
             blueBoltSprite = contentManager.Load<Texture2D>("Bullets/blueBoltSprite");
             pinkballSprite = contentManager.Load<Texture2D>("Bullets/pinkball");
             fireballSprite = contentManager.Load<Texture2D>("Bullets/fireballSprite");
+            fireBulletSprite = contentManager.Load<Texture2D>("Bullets/fire_bullet_sprite");
             flamingSkullSprite = contentManager.Load<Texture2D>("Bullets/flaming_skull_sprite");
             explosionBulletSprite = bigBullet2Sprite;
           
@@ -467,7 +469,7 @@ namespace DarkStarsAnd
                         vectHeading = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
                         vectHeading.Normalize();
 
-                        this.fieldManager.Bullets.Add(new Bullet(this.player, gun, direction,
+                        this.fieldManager.Bullets.Add(new Bullet(this.player, gun, vectHeading,
                             bulletSpeed, speed, opacity, sprite, null, this.graphicsDevice));
                     }
                     break;
@@ -708,7 +710,7 @@ namespace DarkStarsAnd
 
 
                         fieldManager.LaserCannons.Add(new BouncingLaser(this.player, ship, fieldManager, this,
-                            gun, new Vector2(0, -1),
+                            gun, new Vector2(0, 1),
                             bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
                     }
                     break;

@@ -52,9 +52,9 @@ namespace DarkStarsAnd
             opacity -= fadeSpeed * (gameTime.ElapsedGameTime.Milliseconds) / 1000;
 
             position += direction * speed * ((float)gameTime.ElapsedGameTime.Milliseconds / 1000);
-            if (scale < maxScale)
+            if (scale > maxScale)
             {
-                scale += (float)(.008 * gameTime.ElapsedGameTime.Milliseconds);
+                scale = maxScale;
             }
             if (animation != null)
             {

@@ -28,7 +28,7 @@ namespace DarkStarsAnd
         {
             get 
             {
-                if (originalPosition.X > _width * 1.66 || originalPosition.X < _width * -.66 || originalPosition.Y > _height * 1.66 || originalPosition.Y < _height * -.66)
+                if (!isActive || originalPosition.X > _width * 1.66 || originalPosition.X < _width * -.66 || originalPosition.Y > _height * 1.66 || originalPosition.Y < _height * -.66)
                 {
                     return false;
                 }
@@ -107,9 +107,9 @@ namespace DarkStarsAnd
             radians += revolveSpeed * (gameTime.ElapsedGameTime.Milliseconds) / 1000;
             position = MyMathHelper.RotateAboutOrigin(gameTime, originalPosition, revolveSpeed, radius, radians);
 
-            if (scale < maxScale)
+            if (scale > maxScale)
             {
-               scale += (float)(.008 * gameTime.ElapsedGameTime.Milliseconds) * resScale;
+               scale = maxScale;
             }
             if (animation != null)
             {
