@@ -107,7 +107,7 @@ namespace DarkStarsAnd
                         MediaPlayer.Stop();
                     }
                     stateManager.PopGameState();
-                    stateManager.PushGameState(new MainMenuState(j));
+                    stateManager.PushGameState(new MainMenuState(game));
                 }
                 else
                 {

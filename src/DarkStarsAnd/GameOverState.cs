@@ -103,7 +103,7 @@ namespace DarkStarsAnd
             }
             if(msAccumulated >= 2800)
             {
-                stateManager.PushGameState(new PlayState(j, levelIndex, timeOffset, modList, gameplayScripts,
+                stateManager.PushGameState(new PlayState(game, levelIndex, timeOffset, modList, gameplayScripts,
                   backgroundScripts, storyScripts, song, this));
             }
         }

@@ -21,7 +21,7 @@ namespace DarkStarsAnd
         protected ContentManager
             contentManager;
         protected Game1
-            j;
+            game;
         protected MouseState
             oldState,
             newState;
@@ -55,7 +55,7 @@ namespace DarkStarsAnd
             graphicsDevice = GameServices.GetService<GraphicsDevice>();
             stateManager = GameServices.GetService<GameStateManager>();
             contentManager = GameServices.GetService<ContentManager>();
-            j = game1;
+            game = game1;
             testFont = contentManager.Load<SpriteFont>("SpriteFonts/TestFont");
             deathMessageFont = contentManager.Load<SpriteFont>("SpriteFonts/deathMessageFont");
             resScale = Resolution.GetResolutionRatio();

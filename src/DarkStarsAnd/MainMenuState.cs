@@ -277,7 +277,7 @@ namespace DarkStarsAnd
                 // check if back button pressed
                 if (InputTranslator.Contains(InputSnapshot.TranslatedInput.Back, inputTranslator.InputSnapshots))
                 {
-                    j.Exit();
+                    game.Exit();
                 }
                 // check for touch
                 if (playButton.CheckMouseOver(newCoords))
@@ -329,7 +329,7 @@ namespace DarkStarsAnd
                             MediaPlayer.Stop();
                         }
                         stateManager.PopGameState();
-                        stateManager.PushGameState(new CreditsState(j));
+                        stateManager.PushGameState(new CreditsState(game));
                     }
                     if (resetButton.CheckMouseOver(newCoords))
                     {
@@ -376,7 +376,7 @@ namespace DarkStarsAnd
             {
                 snapshotTaken = false;
                 resetTriggered = false;
-                stateManager.PushGameState(new ResetState(this.j, screenSnapshot));
+                stateManager.PushGameState(new ResetState(this.game, screenSnapshot));
             }
 
             // fade screen to black after the enter button is hit
@@ -404,7 +404,7 @@ namespace DarkStarsAnd
                     }
 
                     // change game state
-                    stateManager.PushGameState(new NewLevelSelectState(this.j, modList));
+                    stateManager.PushGameState(new NewLevelSelectState(this.game, modList));
                 }
             }
         }

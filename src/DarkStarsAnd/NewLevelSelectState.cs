@@ -381,7 +381,7 @@ namespace DarkStarsAnd
                     }
 
                     stateManager.PopGameState();
-                    stateManager.PushGameState(new MainMenuState(j));
+                    stateManager.PushGameState(new MainMenuState(game));
                 }
 
                 if (InputTranslator.Contains(InputSnapshot.TranslatedInput.Tap, inputTranslator.InputSnapshots))
@@ -389,7 +389,7 @@ namespace DarkStarsAnd
                     if (backButton.CheckMouseOver(newCoords))
                     {
                         stateManager.PopGameState();
-                        stateManager.PushGameState(new MainMenuState(j));
+                        stateManager.PushGameState(new MainMenuState(game));
                     }
 
                     
@@ -590,7 +590,7 @@ namespace DarkStarsAnd
                                 levelSong = contentManager.Load<Song>("Songs/9.ATorrentOfFaces");
                                 break;
                         }
-                        stateManager.PushGameState(new PlayState(j, levelButtonsIndex, timeOffset, modList, gameplayScripts[indexFromButton - 1], backgroundScripts[indexFromButton - 1], storyScripts[indexFromButton - 1], levelSong, this));
+                        stateManager.PushGameState(new PlayState(game, levelButtonsIndex, timeOffset, modList, gameplayScripts[indexFromButton - 1], backgroundScripts[indexFromButton - 1], storyScripts[indexFromButton - 1], levelSong, this));
 
                     }
                 }

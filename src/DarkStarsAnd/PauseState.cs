@@ -136,7 +136,7 @@ namespace DarkStarsAnd
 					}
 					stateManager.PopGameState();
 					stateManager.PopGameState();
-					stateManager.PushGameState(new NewLevelSelectState(j, modList));
+					stateManager.PushGameState(new NewLevelSelectState(game, modList));
 				}
 				#endregion
 			}

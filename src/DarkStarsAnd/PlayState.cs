@@ -298,7 +298,7 @@ namespace DarkStarsAnd
 				if (player.IsAlive == true && InputTranslator.Contains(InputSnapshot.TranslatedInput.Pause, inputTranslator.InputSnapshots)
 					|| InputTranslator.Contains(InputSnapshot.TranslatedInput.Back, inputTranslator.InputSnapshots) )
 				{
-					stateManager.PushGameState(new PauseState(j, modList,
+					stateManager.PushGameState(new PauseState(game, modList,
 						spaceManager, fieldManager, storyManager, song));
 				}
 			}
@@ -312,7 +312,7 @@ namespace DarkStarsAnd
 				{
 					isFading = true;
 
-					gameOverState = new GameOverState(j, levelIndex, timeOffset, modList,
+					gameOverState = new GameOverState(game, levelIndex, timeOffset, modList,
                         gameplayScripts,  backgroundScripts, storyScripts, song);
 					stateToPass = gameOverState;
 				}
@@ -413,11 +413,11 @@ namespace DarkStarsAnd
 							stateManager.PopGameState();
 							if (levelIndex != 11)
 							{
-								stateManager.PushGameState(new NewLevelSelectState(j, modList));
+								stateManager.PushGameState(new NewLevelSelectState(game, modList));
 							}
 							else //victory
 							{
-								stateManager.PushGameState(new PostGameState(j));
+								stateManager.PushGameState(new PostGameState(game));
 							}
 						}
 					}

@@ -218,7 +218,7 @@ namespace DarkStarsAnd
                         MediaPlayer.Stop();
 
                     this.stateManager.PopGameState();
-                    this.stateManager.PushGameState(new CreditsState(this.j));
+                    this.stateManager.PushGameState(new CreditsState(this.game));
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace DarkStarsAnd
         {
 
             this.prevStateScreen = newSnap;
-            this.j = newGame1;
+            this.game = newGame1;
 
             this.questionText = "Are you sure\nyou want to\nreset all progress?";
             this.questionScale = 1f*resScale;
@@ -166,7 +166,7 @@ namespace DarkStarsAnd
                     MediaPlayer.Stop();
                     this.stateManager.PopGameState();
                     this.stateManager.PopGameState();
-                    this.stateManager.PushGameState(new MainMenuState(this.j));
+                    this.stateManager.PushGameState(new MainMenuState(this.game));
 
                 }
                 foreach (Skull s in this.skulls)
