@@ -94,7 +94,7 @@ namespace DarkStarsAnd
             float pixelWidth = Resolution.PlayWindowWidth;
             float extraSizeRatio = Resolution.GetResolutionRatio();
             spinCounter++;
-            float homeStart = 110;
+            float turnRadius = 110;
 
             Vector2 gun = ship.Gun;
 
@@ -102,7 +102,7 @@ namespace DarkStarsAnd
                                                              (float)Math.Cos(ship.RadianHeading));
                 
             float bulletSpeed = (float)Convert.ToDouble(bulletScriptList[4])*pixelWidth;
-            float getParam1 = (float)Convert.ToDouble(bulletScriptList[5]);
+            float patternParameter = (float)Convert.ToDouble(bulletScriptList[5]);
 
             float opacity = 1;
 
@@ -159,14 +159,14 @@ namespace DarkStarsAnd
                 case "box":
                     sprite = boxHomerSprite;
                     animationFrames = new Vector2(6, 1);
-                    homeStart = 50;
+                    turnRadius = 50;
                     animationLooping = true;
                     homers = 12;
                     break;
                 case "eye":
                     sprite = blinkingBulletSheet;
                     animationFrames = new Vector2(36, 1);
-                    homeStart = 50;
+                    turnRadius = 50;
                     animationLooping = false;
                     homers = 8;
                     break;
@@ -182,9 +182,9 @@ namespace DarkStarsAnd
             {
                 case "spinning circle":
                     {
-                        for (int i = 0; i < getParam1; i++)
+                        for (int i = 0; i < patternParameter; i++)
                         {
-                            degrees = (int)(i * (360f / getParam1));
+                            degrees = (int)(i * (360f / patternParameter));
                             radians = (float)(degrees * (Math.PI / 180d)) - spinCounter * speed / 12f;
                             vectHeading = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
                             vectHeading.Normalize();
@@ -197,9 +197,9 @@ namespace DarkStarsAnd
                     break;
                 case "circle":
                     {
-                        for (int i = 0; i < getParam1; i++)
+                        for (int i = 0; i < patternParameter; i++)
                         {
-                            degrees = (int)(i * (360f / getParam1));
+                            degrees = (int)(i * (360f / patternParameter));
                             radians = (float)(degrees * (Math.PI) / 180f);
                             vectHeading = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
                             vectHeading.Normalize();
@@ -212,10 +212,10 @@ namespace DarkStarsAnd
                     break;
                 case "animated circle":
                     {
-                        for (int i = 0; i < getParam1; i++)
+                        for (int i = 0; i < patternParameter; i++)
                         {
 
-                            degrees = (int)(i * (360f / getParam1));
+                            degrees = (int)(i * (360f / patternParameter));
                             radians = (float)(degrees * (Math.PI) / 180f);
                             vectHeading = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
                             vectHeading.Normalize();
@@ -249,7 +249,7 @@ namespace DarkStarsAnd
                                 this.fieldManager.Bullets.Add(
                                     new HomingBullet(this.player, gun, vectHeading, bulletSpeed, speed,
                                         1, fireballSprite, homingAnimation,
-                                        this.graphicsDevice, getParam1, homeStart));
+                                        this.graphicsDevice, patternParameter, turnRadius));
                         }
                     }
                     break;
@@ -269,7 +269,7 @@ namespace DarkStarsAnd
 
                             this.fieldManager.Bullets.Add(new HomingBullet(this.player, gun, vectHeading,
                                 bulletSpeed, 1*extraSizeRatio, opacity, fireballSprite, homingAnimation,
-                                this.graphicsDevice, getParam1, homeStart));
+                                this.graphicsDevice, patternParameter, turnRadius));
                     }
                     break;
                 case "down":
@@ -478,7 +478,7 @@ namespace DarkStarsAnd
                         vectHeading.Normalize();
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, direction,
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
                 case "down laser":
@@ -486,14 +486,14 @@ namespace DarkStarsAnd
                         vectHeading = new Vector2(0, 1);
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, new Vector2(0,1),
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
                 case "up laser":
                     {
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, new Vector2(0, -1),
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
 
@@ -519,7 +519,7 @@ namespace DarkStarsAnd
 
 
 
-                        fieldManager.Bullets.Add(new FadingBullet(this.player, gun, vectHeading, getParam1,
+                        fieldManager.Bullets.Add(new FadingBullet(this.player, gun, vectHeading, patternParameter,
                             bulletSpeed, speed, opacity, sprite, null, this.graphicsDevice));
 
 
@@ -533,7 +533,7 @@ namespace DarkStarsAnd
 
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, vectHeading, bulletSpeed, speed, opacity, segSprite, endSprite, startSprite,
-                            null, getParam1));
+                            null, patternParameter));
 
                     }
                     break;
@@ -574,7 +574,7 @@ namespace DarkStarsAnd
                             0f, 1f, true, "middle");
 
                         fieldManager.Bullets.Add(new BouncingBullet(this.player, gun, new Vector2(1, 0),
-                            bulletSpeed, (int)getParam1, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
+                            bulletSpeed, (int)patternParameter, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
                     }
                     break;
                 case "left bouncing":
@@ -585,7 +585,7 @@ namespace DarkStarsAnd
                             0f, 1f, true, "middle");
 
                         fieldManager.Bullets.Add(new BouncingBullet(this.player, gun, new Vector2(-1, 0),
-                            bulletSpeed, (int)getParam1, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
+                            bulletSpeed, (int)patternParameter, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
                     }
                     break;
 
@@ -598,7 +598,7 @@ namespace DarkStarsAnd
 
 
                         fieldManager.Bullets.Add(new BouncingBullet(this.player, gun, new Vector2(0, 1),
-                            bulletSpeed, (int)getParam1, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
+                            bulletSpeed, (int)patternParameter, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
                     }
                     break;
                 case "up bouncing":
@@ -609,7 +609,7 @@ namespace DarkStarsAnd
                             0f, 1f, true, "middle");
 
                         fieldManager.Bullets.Add(new BouncingBullet(this.player, gun, new Vector2(0, -1),
-                            bulletSpeed, (int)getParam1, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
+                            bulletSpeed, (int)patternParameter, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
                     }
                     break;
 
@@ -680,7 +680,7 @@ namespace DarkStarsAnd
                             0f, 1f, true, "middle");
 
                         fieldManager.Bullets.Add(new BouncingBullet(this.player, gun, vectHeading,
-                            bulletSpeed, (int)getParam1, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
+                            bulletSpeed, (int)patternParameter, speed, opacity, pinkballSprite, animation, this.graphicsDevice));
                     }
                     break;
                 case "tracking bouncing laser":
@@ -693,7 +693,7 @@ namespace DarkStarsAnd
 
                         fieldManager.LaserCannons.Add(new BouncingLaser(this.player, ship, fieldManager, this,
                             gun, vectHeading, bulletSpeed, speed, opacity, segSprite, endSprite, startSprite,
-                            null, getParam1));
+                            null, patternParameter));
                     }
                     break;
 
@@ -702,7 +702,7 @@ namespace DarkStarsAnd
 
                         fieldManager.LaserCannons.Add(new BouncingLaser(this.player, ship, fieldManager, this,
                             gun, direction, bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null,
-                            getParam1));
+                            patternParameter));
                     }
                     break;
                 case "down bouncing laser":
@@ -711,7 +711,7 @@ namespace DarkStarsAnd
 
                         fieldManager.LaserCannons.Add(new BouncingLaser(this.player, ship, fieldManager, this,
                             gun, new Vector2(0, 1),
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
                 case "tracking laser":
@@ -720,7 +720,7 @@ namespace DarkStarsAnd
                         vectHeading.Normalize();
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, vectHeading,
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
 
@@ -733,7 +733,7 @@ namespace DarkStarsAnd
                         vectHeading.Normalize();
                         fieldManager.LaserCannons.Add(new LaserCannon(this.player, ship, fieldManager, this,
                             gun, vectHeading,
-                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, getParam1));
+                            bulletSpeed, speed, opacity, segSprite, endSprite, startSprite, null, patternParameter));
                     }
                     break;
 
@@ -745,13 +745,13 @@ namespace DarkStarsAnd
                         vectHeading.Normalize();
 
                         fieldManager.Bullets.Add(new RevolvingBullet(player, gun, vectHeading,
-                            speed * .5f * extraSizeRatio, getParam1, 
+                            speed * .5f * extraSizeRatio, patternParameter, 
                             bulletSpeed, 2, opacity, sprite, null, this.graphicsDevice));
 
                         vectHeading = this.player.Position - gun;
                         vectHeading.Normalize();
                         fieldManager.Bullets.Add(new RevolvingBullet(player, gun, vectHeading,
-                            -speed * .5f * extraSizeRatio, getParam1, 
+                            -speed * .5f * extraSizeRatio, patternParameter, 
                             bulletSpeed, 2, opacity, sprite, null, this.graphicsDevice));
                     }
                     break;
@@ -762,7 +762,7 @@ namespace DarkStarsAnd
                         vectHeading.Normalize();
 
                         fieldManager.Bullets.Add(new RevolvingBullet(player, gun, vectHeading,
-                            speed * .5f * extraSizeRatio, getParam1, 
+                            speed * .5f * extraSizeRatio, patternParameter, 
                             bulletSpeed, 2, opacity, sprite, null, this.graphicsDevice));
                     }
                     break;

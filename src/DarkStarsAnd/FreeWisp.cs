@@ -14,7 +14,7 @@ namespace DarkStarsAnd
 
         float bloodOpacity;
 
-        Vector2 targetShip;
+        Vector2 targetPosition;
 
         bool animating;
 
@@ -72,14 +72,14 @@ namespace DarkStarsAnd
                 if (ship.IsOnScreen && !ship.Converted && ship.IsConvertable && Vector2.Distance(position, ship.Position) < distance)
                 {
                     distance = Vector2.Distance(position, ship.Position);
-                    targetShip = ship.Position;
+                    targetPosition = ship.Position;
                     anyInRange = true;
                 }
             }
 
             if(!anyInRange)
             {
-                targetShip = playerPosition;
+                targetPosition = playerPosition;
             }
         }
 
@@ -119,31 +119,31 @@ namespace DarkStarsAnd
             //determine if turn should be clockwise or counter-clockwise;
             if(!animating)
             {
-                float destHeadingDeg = (float)Math.Atan2(-(targetShip.Y - position.Y), targetShip.X - position.X);
+                float destHeadingDeg = (float)Math.Atan2(-(targetPosition.Y - position.Y), targetPosition.X - position.X);
                 if (destHeadingDeg < 0)
                 {
                     destHeadingDeg = (float)(Math.PI * 2) + destHeadingDeg;
                 }
                 destHeadingDeg = MathHelper.ToDegrees(destHeadingDeg);
 
-                float counterClockwise;
-                if (destHeadingDeg > headingDegrees)
-                {
-                    counterClockwise = headingDegrees + (360 - destHeadingDeg);
-                }
-                else
-                {
-                    counterClockwise = headingDegrees - destHeadingDeg;
-                }
-
                 float clockwise;
                 if (destHeadingDeg > headingDegrees)
                 {
-                    clockwise = destHeadingDeg - headingDegrees;
+                    clockwise = headingDegrees + (360 - destHeadingDeg);
                 }
                 else
                 {
-                    clockwise = 360 - headingDegrees + destHeadingDeg;
+                    clockwise = headingDegrees - destHeadingDeg;
+                }
+
+                float counterClockwise;
+                if (destHeadingDeg > headingDegrees)
+                {
+                    counterClockwise = destHeadingDeg - headingDegrees;
+                }
+                else
+                {
+                    counterClockwise = 360 - headingDegrees + destHeadingDeg;
                 }
 
                 float elapsedSecond = gameTime.ElapsedGameTime.Milliseconds / 1000f;
@@ -152,7 +152,7 @@ namespace DarkStarsAnd
                 {
                     turnIncrement = Math.Abs(destHeadingDeg - headingDegrees);
                 }
-                if (counterClockwise < clockwise)
+                if (clockwise < counterClockwise)
                 {
                     headingDegrees -= turnIncrement;
                     if (headingDegrees < 0)

@@ -25,7 +25,7 @@ namespace DarkStarsAnd
         bool converted;
         bool independent;
 
-        string iD;
+        string id;
 
         float resScale;
 
@@ -135,11 +135,11 @@ namespace DarkStarsAnd
         {
             get
             {
-                return iD;
+                return id;
             }
             set
             {
-                iD = value;
+                id = value;
             }
         }
 

@@ -19,10 +19,10 @@ namespace DarkStarsAnd
             get{ return (sprite.Width * resScale / 4); }
         }
 
-        public HomingBullet(Player newPlayer, Vector2 newPosition, Vector2 newDirection, float newSpeed, float newScale, float newOpacity, Texture2D newSprite, Animation newAnimation, GraphicsDevice newGraphicsDevice, float newDeactivationThreshold, float newturnRadius)
+        public HomingBullet(Player newPlayer, Vector2 newPosition, Vector2 newDirection, float newSpeed, float newScale, float newOpacity, Texture2D newSprite, Animation newAnimation, GraphicsDevice newGraphicsDevice, float newDeactivationThreshold, float newTurnRadius)
             : base(newPlayer, newPosition, newDirection, newSpeed, newScale, newOpacity, newSprite, newAnimation, newGraphicsDevice)
         {
-            turnRadius = newturnRadius;
+            turnRadius = newTurnRadius;
             targetPosition = player.Position;
             headingDegrees = MyMathHelper.Vector2ToRadians(newDirection);
             if (headingDegrees < 0)
@@ -86,8 +86,8 @@ namespace DarkStarsAnd
                 counterClockWiseDist = (360 - headingDegrees) + targetDegrees;
 
 
-            float addedHeading = (float)gameTime.ElapsedGameTime.Milliseconds / 1000;
-            float headingToTurn = addedHeading * turnRadius;
+            float seconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000;
+            float headingToTurn = seconds * turnRadius;
 
             if (Math.Abs(targetDegrees - headingDegrees) < headingToTurn)
                 headingToTurn = (float)Math.Abs(targetDegrees - headingDegrees);

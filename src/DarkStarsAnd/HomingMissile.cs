@@ -161,24 +161,24 @@ namespace DarkStarsAnd
                 }
                 destHeadingDeg = MathHelper.ToDegrees(destHeadingDeg);
 
-                float counterClockwise;
-                if (destHeadingDeg > headingDegrees)
-                {
-                    counterClockwise = headingDegrees + (360 - destHeadingDeg);
-                }
-                else
-                {
-                    counterClockwise = headingDegrees - destHeadingDeg;
-                }
-
                 float clockwise;
                 if (destHeadingDeg > headingDegrees)
                 {
-                    clockwise = destHeadingDeg - headingDegrees;
+                    clockwise = headingDegrees + (360 - destHeadingDeg);
                 }
                 else
                 {
-                    clockwise = 360 - headingDegrees + destHeadingDeg;
+                    clockwise = headingDegrees - destHeadingDeg;
+                }
+
+                float counterClockwise;
+                if (destHeadingDeg > headingDegrees)
+                {
+                    counterClockwise = destHeadingDeg - headingDegrees;
+                }
+                else
+                {
+                    counterClockwise = 360 - headingDegrees + destHeadingDeg;
                 }
 
                 float elapsedSecond = gameTime.ElapsedGameTime.Milliseconds / 1000f;
@@ -187,7 +187,7 @@ namespace DarkStarsAnd
                 {
                     turnIncrement = Math.Abs(destHeadingDeg - headingDegrees);
                 }
-                if (counterClockwise < clockwise)
+                if (clockwise < counterClockwise)
                 {
                     headingDegrees -= turnIncrement;
                     if (headingDegrees < 0)

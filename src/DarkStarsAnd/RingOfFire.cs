@@ -19,7 +19,7 @@ namespace DarkStarsAnd
         private bool fading;
         private Texture2D sprite, emberSheet, eyesOpeningSheet, eyesClosingSheet, eyesOpenedSprite;
         private Player player;
-		private float radius, energy, maxScale, scale, msAlive, msShrinkCutOff, msEyesOpenDelay, msEyesStaticDelay, msEyesCloseDelay, msSinceFire, msFireThresh, percentComplete, startingEnergy;
+		private float radius, energy, maxScale, scale, msAlive, msShrinkCutOff, msEyesOpenDelay, msEyesStaticDelay, msEyesCloseDelay, msSinceFire, msFireThresh, energyFraction, startingEnergy;
         private bool isActive;
 
         public Vector2 Position
@@ -67,7 +67,7 @@ namespace DarkStarsAnd
         {
             msAlive += gameTime.ElapsedGameTime.Milliseconds;
             float elapsed = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
-            percentComplete = energy / startingEnergy;
+            energyFraction = energy / startingEnergy;
 
             msSinceFire += gameTime.ElapsedGameTime.Milliseconds;
             if(msAlive < msShrinkCutOff)
@@ -75,7 +75,7 @@ namespace DarkStarsAnd
                 if(msSinceFire >= msFireThresh)
                 {                    
                     msSinceFire = 0;
-                    int particleRateMod = 1 - (int)(12 * percentComplete);
+                    int particleRateMod = 1 - (int)(12 * energyFraction);
                     int numEmbers = 1 - (int)(particleRateMod * 1.3f);
                     for (int x = numEmbers; x > 0; x--)
                     {

@@ -470,7 +470,7 @@ namespace DarkStarsAnd
 
 		}
 
-		public virtual void Update(GameTime gameTime, Vector2 newTarget, Vector2 newTargetPrev)
+		public virtual void Update(GameTime gameTime, Vector2 newTarget, Vector2 newTargetVelocity)
 		{
 
 		}

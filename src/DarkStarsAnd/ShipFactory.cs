@@ -188,7 +188,7 @@ namespace DarkStarsAnd
 
         public void BuildShip(String behaviorScript, String bulletScript)
         {
-            bool lockOn = false;
+            bool explodable = false;
             List<String> behavior = ScriptParser.AnalyzeParagraph(behaviorScript, ';');
             List<String> bullet = ScriptParser.AnalyzeParagraph(bulletScript, ';'); //Values for creating bullet factory for this ship
 
@@ -199,7 +199,7 @@ namespace DarkStarsAnd
             maxLife = Convert.ToInt32(behavior[5]);
             specialShip = false;
             sappable = (behavior[7] == "true") ? true : false;
-            lockOn = (behavior[9] == "true") ? true : false;
+            explodable = (behavior[9] == "true") ? true : false;
 
             switch (behavior[0])
             {
@@ -669,30 +669,30 @@ namespace DarkStarsAnd
                     break;
             }
 
-            if (!specialShip) { fieldManager.Ships.Add(new Ship(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager,graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn)); }
+            if (!specialShip) { fieldManager.Ships.Add(new Ship(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager,graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable)); }
             else
             {
                 switch (behavior[0])
                 {
                     case "royal_cross":
-                        fieldManager.Ships.Add(new LaserCross(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new LaserCross(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable));
                         break;
                     case "brain":
-                        fieldManager.Ships.Add(new Brain(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new Brain(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable));
                         break;
                     case "prox_mine":
                     case "veloci_mine":
                     case "holy_meat_asteroid":
-                        fieldManager.Ships.Add(new ProxMine(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, "bounds", 3, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new ProxMine(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, "bounds", 3, maxLife, sappable, explodable));
                         break;
                     case "missile":
-                        fieldManager.Ships.Add(new Missile(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager,graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new Missile(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager,graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable));
                         break;
                     case "homing_missile":
-                        fieldManager.Ships.Add(new HomingMissile(player, joints, thrusters, resScale, 1, sprite, sparkSprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new HomingMissile(player, joints, thrusters, resScale, 1, sprite, sparkSprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1], behavior[2], behavior[3], behavior[4], behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable));
                         break;
                     case "eldritch_gate":
-                        fieldManager.Ships.Add(new LightningGate(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, lockOn));
+                        fieldManager.Ships.Add(new LightningGate(player, joints, thrusters, resScale, 1, sprite, animation, fieldManager, graphicsDevice, contentManager, behavior[1],behavior[2],behavior[3],behavior[4],behavior[6], bullet, collisionMode, collisionSegments, maxLife, sappable, explodable));
                         break;
                 }
             }

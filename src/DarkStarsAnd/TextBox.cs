@@ -41,7 +41,7 @@ namespace DarkStarsAnd
         float msSinceSkipBlink;
         float msSkipThresh;
         bool skipBlink;
-        string string1;
+        string dialogueText;
 
         SpriteFont font;
 
@@ -91,7 +91,7 @@ namespace DarkStarsAnd
             boxSprite = newBoxSprite;
             charSprite = newCharSprite;
             boxPos = newBoxPos;
-            string1 = newString;
+            dialogueText = newString;
             font = newFont;
             boxOpacity = 1.0f;
             
@@ -111,7 +111,7 @@ namespace DarkStarsAnd
 
             textPos = boxPos + textOffset;
 
-            parsedText = ParseText(string1, boxSprite.Width);
+            parsedText = ParseText(dialogueText, boxSprite.Width);
             typedText = string.Empty;
             isDoneTyping = false;
             //A separate parsedText is necessary to count the number of charactesr without the spaces, or it will not update.
