@@ -110,7 +110,7 @@ namespace DarkStarsAnd
                 }
             }
 
-            position += direction * speed * (float)gameTime.ElapsedGameTime.Milliseconds / 1000;
+            position += direction * speed * gameTime.ElapsedGameTime.Milliseconds / 1000;
 
             if (animation != null)
             {

@@ -72,11 +72,11 @@ namespace DarkStarsAnd
         //Origin is at the space where the bullet is actually located. Saves external calculations.
         protected Vector2 Origin
         {
-            get { return new Vector2((float)(sprite.Width / 2), (float)(sprite.Height / 2)); }
+            get { return new Vector2(sprite.Width / 2, sprite.Height / 2); }
         }
         protected Vector2 glowOrigin
         {
-            get { return new Vector2((float)(glowSprite.Width / 2), (float)(glowSprite.Height / 2)); }
+            get { return new Vector2(glowSprite.Width / 2, glowSprite.Height / 2); }
         }
         public virtual bool IsActive
         {
@@ -129,7 +129,7 @@ namespace DarkStarsAnd
         }
         public virtual float Radius
         {
-            get { return ((float)sprite.Width * resScale / 4) * scale; }
+            get { return (sprite.Width * resScale / 4) * scale; }
         }
         public virtual void Update(GameTime gameTime, Vector2 newTarget)
         {
@@ -139,7 +139,7 @@ namespace DarkStarsAnd
         public virtual void Update(GameTime gameTime)
         {
             //LT compensates for time rather than distance.
-            position += direction * speed * (float)gameTime.ElapsedGameTime.Milliseconds / 1000;
+            position += direction * speed * gameTime.ElapsedGameTime.Milliseconds / 1000;
 
             //Temporary Scale Add
             if (!isDisabled && scale < maxScale)

@@ -374,12 +374,10 @@ namespace DarkStarsAnd
         void CreateSpawnQueue(List<string> newStrings)
         {
             List<String> protoQueue = newStrings;
-            int timeToSpawn = 0;
             int numOfShipsSkipped = 0;
             for (int i = 0; i < protoQueue.Count(); i += 3)
             {
-                timeToSpawn = Convert.ToInt32(protoQueue[i]);
-                spawnTimes.Enqueue(timeToSpawn);
+                spawnTimes.Enqueue(Convert.ToInt32(protoQueue[i]));
                 if (spawnTimes.Peek() < stopWatch.GetElapsedMilliseconds())
                 {
                     spawnTimes.Dequeue();
@@ -408,7 +406,7 @@ namespace DarkStarsAnd
         {
 
             
-            float elapsed = (float)gameTime.ElapsedGameTime.Milliseconds;
+            float elapsed = gameTime.ElapsedGameTime.Milliseconds;
             msSincePlayerHit += elapsed;
             msSincePoofed += elapsed;
             msSinceLastConv += elapsed;
@@ -825,15 +823,14 @@ namespace DarkStarsAnd
                                 {
                                     if(ships[i].Sprite.Height + ships[i].Sprite.Width > ships[j].Sprite.Height + ships[j].Sprite.Width){
                                         if(ships[j].IsExplodable){
-                                            int t = ships[j].Life;
-                                            DamageShip(ships[j], t, ships[j].Position);
+                                            DamageShip(ships[j], ships[j].Life, ships[j].Position);
                                             ships[j].IsExploding = true;
                                         }
                                     }else if(ships[i].Sprite.Height + ships[i].Sprite.Width == ships[j].Sprite.Height + ships[j].Sprite.Width){
                                         if (ships[j].IsExplodable)
                                         {
-                                            int t = ships[j].Life > 15 ? 15 : ships[j].Life;
-                                            DamageShip(ships[j], t, ships[j].Position);
+                                            int numToSap = ships[j].Life > 15 ? 15 : ships[j].Life;
+                                            DamageShip(ships[j], numToSap, ships[j].Position);
                                             ships[j].IsExploding = true;
                                         }
                                         if (ships[i].IsExplodable)
@@ -848,8 +845,8 @@ namespace DarkStarsAnd
                                             }
                                         if (ships[j].IsExplodable)
                                         {
-                                            int t = ships[j].Life > 15 ? 15 : ships[j].Life;
-                                            DamageShip(ships[j], t, ships[j].Position);
+                                            int numToSap = ships[j].Life > 15 ? 15 : ships[j].Life;
+                                            DamageShip(ships[j], numToSap, ships[j].Position);
                                         }
                                     }
                                 }
@@ -1038,11 +1035,9 @@ namespace DarkStarsAnd
                 {
                     int degreeAngle = i * 60;
                     float radianAngle = degreeAngle * 0.017453292f;
-                    var circleX = Math.Cos(radianAngle);
-                    var circleY = Math.Sin(radianAngle);
-                    var bulletDesc = new Vector2((float)circleX, (float)circleY);
-                    bulletDesc.Normalize();
-                    bullets.Add(new Bullet(player, position, bulletDesc, .1f * _width, 2, 1, BulletFactory.GetExplosionBulletSprite, null, graphicsDevice));
+                    Vector2 bulletDirection = new Vector2((float)Math.Cos(radianAngle), (float)Math.Sin(radianAngle));
+                    bulletDirection.Normalize();
+                    bullets.Add(new Bullet(player, position, bulletDirection, .1f * _width, 2, 1, BulletFactory.GetExplosionBulletSprite, null, graphicsDevice));
 
                 }
             }

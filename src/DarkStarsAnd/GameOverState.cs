@@ -94,12 +94,12 @@ namespace DarkStarsAnd
                 stateManager.PopGameState();
             }
 
-            msAccumulated += (float)gameTime.ElapsedGameTime.Milliseconds;
+            msAccumulated += gameTime.ElapsedGameTime.Milliseconds;
 
             if (msAccumulated < 720 || msAccumulated > 2000)
             {
                 deathMessagePosition1 +=
-                    (deathMessageScrollSpeed1 * (float)gameTime.ElapsedGameTime.Milliseconds) / 1000;
+                    (deathMessageScrollSpeed1 * gameTime.ElapsedGameTime.Milliseconds) / 1000;
             }
             if(msAccumulated >= 2800)
             {

@@ -100,7 +100,7 @@ namespace DarkStarsAnd
 
             // ad screen scale
             bounds = device.Viewport.Bounds;
-            float resolutionRatio = ((float)bounds.Width / (float)bounds.Height);
+            float resolutionRatio = ((float)bounds.Width / bounds.Height);
             float gameRatio = (.6f);
             if (resolutionRatio <= gameRatio)
             {
@@ -126,8 +126,7 @@ namespace DarkStarsAnd
 
         public static Vector2 GetTouchScale(Vector2 input)
         {
-            Vector2 transPosition = new Vector2(input.X * ((float)_width / (float)bounds.Width), input.Y * ((float)_width / (float)bounds.Width));
-            return transPosition;
+            return new Vector2(input.X * ((float)_width / bounds.Width), input.Y * ((float)_width / bounds.Width));
         }
 
 
@@ -185,7 +184,6 @@ namespace DarkStarsAnd
             stateStack.Peek().Draw(spriteBatch);
             spriteBatch.Draw(adContainerSprite, new Rectangle(0, 0, _width, (int)(33 * resScale)), null, Color.DarkGray, 0.0f, new Vector2(0, 0), SpriteEffects.None, 0);
 
-            var resultTarget = renderTarget;
             spriteBatch.End();
 
 

@@ -28,7 +28,7 @@ namespace DarkStarsAnd
             if (headingDegrees < 0)
                 headingDegrees = (float)(2 * Math.PI + headingDegrees);
 
-            headingDegrees = (float)MathHelper.ToDegrees(headingDegrees);
+            headingDegrees = MathHelper.ToDegrees(headingDegrees);
             msDeactivationThreshold = newDeactivationThreshold;
             msSinceAlive = 0;
         }
@@ -68,11 +68,11 @@ namespace DarkStarsAnd
 
             targetPosition = newTarget;
 
-            float targetDegrees = (float)Math.Atan2(-(double)(targetPosition.Y - position.Y), (double)(targetPosition.X - position.X));
+            float targetDegrees = (float)Math.Atan2(-(targetPosition.Y - position.Y), targetPosition.X - position.X);
             if(targetDegrees < 0)
                 targetDegrees =  (float)(2 * Math.PI + targetDegrees);
 
-            targetDegrees = (float)MathHelper.ToDegrees(targetDegrees);
+            targetDegrees = MathHelper.ToDegrees(targetDegrees);
 
             float clockWiseDist, counterClockWiseDist;
 
@@ -90,7 +90,7 @@ namespace DarkStarsAnd
             float headingToTurn = seconds * turnRadius;
 
             if (Math.Abs(targetDegrees - headingDegrees) < headingToTurn)
-                headingToTurn = (float)Math.Abs(targetDegrees - headingDegrees);
+                headingToTurn = Math.Abs(targetDegrees - headingDegrees);
             
             if (clockWiseDist < counterClockWiseDist)
             {

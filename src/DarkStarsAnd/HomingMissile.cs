@@ -102,8 +102,6 @@ namespace DarkStarsAnd
 
         Vector2 ProjectTarget(Vector2 targetPos, Vector2 targetInstantVeloc, Vector2 missilePosition, float elapsedMS)
         {
-            Vector2 rtnVel = new Vector2(0f, 0f);
-
             float distToTarget = MyMathHelper.CalculateDistance(targetPosition, missilePosition);
             float distConstraint = distToTarget > _width ? _width : distToTarget;
             float msToTarget = 500f * (distConstraint/_width);
@@ -123,10 +121,7 @@ namespace DarkStarsAnd
                 projTarget += magnitude * direction;
             }
 
-            rtnVel = projTarget;
-
-
-            return rtnVel;
+            return projTarget;
         }
 
         public override void Update(GameTime gameTime, Vector2 targetPos, Vector2 targetInstantVeloc)

@@ -112,9 +112,7 @@ namespace DarkStarsAnd
                     waypointList[i - 1] = waypointList[i];
                 }
 
-                float remainder;
-                remainder = millisecondsSinceLastWaypoint - timeToNext;
-                millisecondsSinceLastWaypoint = remainder;
+                millisecondsSinceLastWaypoint -= timeToNext;
             }
 
             if (!converted)

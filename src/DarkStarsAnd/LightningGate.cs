@@ -88,7 +88,7 @@ namespace DarkStarsAnd
 
         public override void Update(GameTime gameTime)
         {
-            float elapsedTime = (float)gameTime.ElapsedGameTime.Milliseconds;
+            float elapsedTime = gameTime.ElapsedGameTime.Milliseconds;
             if (position.X > 0 && position.X < _width && position.Y > 0 && position.Y < _height)
             {
                 isOnScreen = true;
@@ -102,7 +102,7 @@ namespace DarkStarsAnd
             millisecondsAlive += elapsedTime;
             msSincePulsed += elapsedTime;
 
-            position = Vector2.CatmullRom(waypointList[0], waypointList[1], waypointList[2], waypointList[3], ((float)millisecondsSinceLastWaypoint) / timeToNext);
+            position = Vector2.CatmullRom(waypointList[0], waypointList[1], waypointList[2], waypointList[3], millisecondsSinceLastWaypoint / timeToNext);
 
             if (millisecondsSinceLastWaypoint >= timeToNext)
             {
@@ -122,7 +122,7 @@ namespace DarkStarsAnd
             if (facingMode == "facing player")
             {
                 vectorHeading = position - player.Position;
-                radianHeading = (float)Math.Atan2((double)vectorHeading.X, (double)-vectorHeading.Y);
+                radianHeading = (float)Math.Atan2(vectorHeading.X, -vectorHeading.Y);
             }
 
             if (facingMode == "rotating")

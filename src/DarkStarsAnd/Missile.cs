@@ -80,7 +80,7 @@ namespace DarkStarsAnd
 
         public override void Update(GameTime gameTime)
         {
-            elapsedMillis = (float)gameTime.ElapsedGameTime.Milliseconds;
+            elapsedMillis = gameTime.ElapsedGameTime.Milliseconds;
 
             millisecondsSinceLastWaypoint += elapsedMillis;
             millisecondsAlive += elapsedMillis;
@@ -96,7 +96,7 @@ namespace DarkStarsAnd
 
                     millisecondsSinceLastWaypoint = 0;
                 }
-                position = Vector2.CatmullRom(waypointList[0], waypointList[1], waypointList[2], waypointList[3], ((float)millisecondsSinceLastWaypoint) / timeToNext);                
+                position = Vector2.CatmullRom(waypointList[0], waypointList[1], waypointList[2], waypointList[3], millisecondsSinceLastWaypoint / timeToNext);                
             }
 
             if (facingMode == "catmull")
@@ -108,7 +108,7 @@ namespace DarkStarsAnd
             if (facingMode == "facing player")
             {
                 vectorHeading = position - player.Position;
-                radianHeading = (float)Math.Atan2((double)vectorHeading.X, (double)-vectorHeading.Y);
+                radianHeading = (float)Math.Atan2(vectorHeading.X, -vectorHeading.Y);
             }
 
             if (facingMode == "fixed")

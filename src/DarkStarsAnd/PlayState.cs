@@ -108,8 +108,7 @@ namespace DarkStarsAnd
             List<string> newGameplayScripts, List<string> newBackgroundScripts, List<string> newStoryScripts,
 			Song newSong, GameState newPrevState) : base(game1)
 		{
-			string temp = ScriptParser.RetrieveLine(8);
-			story = (temp == "on") ? true : false;
+			story = (ScriptParser.RetrieveLine(8) == "on") ? true : false;
 
             blurHeight = 1;
             blurWidth = 1;

@@ -186,7 +186,7 @@ namespace DarkStarsAnd
         public override void Draw(SpriteBatch spriteBatch)
         {
             graphicsDevice.Clear(Color.Black);
-            (this.grayscaleShader as Effect).CurrentTechnique.Passes[0].Apply();
+            this.grayscaleShader.CurrentTechnique.Passes[0].Apply();
             spriteBatch.Draw(this.prevStateScreen, new Rectangle(0, 0, _width, _height), Color.White);
             spriteBatch.End();
 

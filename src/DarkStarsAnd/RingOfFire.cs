@@ -66,7 +66,6 @@ namespace DarkStarsAnd
         public void Update(GameTime gameTime)
         {
             msAlive += gameTime.ElapsedGameTime.Milliseconds;
-            float elapsed = gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
             energyFraction = energy / startingEnergy;
 
             msSinceFire += gameTime.ElapsedGameTime.Milliseconds;

@@ -408,9 +408,8 @@ namespace DarkStarsAnd
 			msSinceExploding = 0.0f;
 			msExplosionThreshold = 100.0f;
 			isExploding = false;
-			float s = resScale;
 			conversionExplosionSheet = content.Load<Texture2D>("Ships/conversion_explosion_sheet_2");
-			conversionExplosionAnimation = new Animation(position, conversionExplosionSheet, Color.White, new Vector2(7, 1), 70, new Vector2(s, s),
+			conversionExplosionAnimation = new Animation(position, conversionExplosionSheet, Color.White, new Vector2(7, 1), 70, new Vector2(resScale, resScale),
 											0.0f, 0.9f, false, "middle");
 			msSinceConverted = 0.0f;
 			conversionSoundEffect = content.Load<SoundEffect>("Sound Effects/conversion_chime_effect");
@@ -508,8 +507,7 @@ namespace DarkStarsAnd
 					waypointList[i - 1] = waypointList[i];
 				}
 
-				float timeLeft = millisecondsSinceLastWaypoint - timeToNext;
-				millisecondsSinceLastWaypoint = timeLeft;
+				millisecondsSinceLastWaypoint -= timeToNext;
 			}
 
 			if (!converted)
@@ -568,8 +566,7 @@ namespace DarkStarsAnd
 					speed = instantaneousSpeed;
 					conversionSoundEffect.Play(.23f * VolumeControl.EffectVolume, 0.0f, 0.0f);
 				}
-				int i = MyMathHelper.RandomInt(0, 400);
-				if (i < 1)
+				if (MyMathHelper.RandomInt(0, 400) < 1)
 				{
 					convertedRotationIncrement *= (-1);
 				}

@@ -141,7 +141,7 @@ namespace DarkStarsAnd
             {
                 antiClockWise = (360 - headingDegrees) + angle;
             }
-            float seconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+            float seconds = gameTime.ElapsedGameTime.Milliseconds / 1000f;
             float turnRate = seconds * turnRadius;
             if (Math.Abs(angle - headingDegrees) < turnRate)
             {

@@ -173,7 +173,6 @@ namespace DarkStarsAnd
             {
 
                 var tempStrings = newStrings;
-                int time = 0;
                 
                 int removeCounter = 0;
                 //4 here is the number of elements per storyblob of whatever script we send to it. Here, it's 4.
@@ -184,8 +183,7 @@ namespace DarkStarsAnd
 
                     for (int i = 0; i < tempStrings.Count(); i += 4)
                     {
-                        time = Convert.ToInt32(tempStrings[i]);
-                        spawnTimes.Enqueue(time);
+                        spawnTimes.Enqueue(Convert.ToInt32(tempStrings[i]));
 
                         if (spawnTimes.Peek() < stopWatch.GetElapsedMilliseconds())
                         {

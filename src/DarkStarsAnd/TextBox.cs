@@ -124,7 +124,6 @@ namespace DarkStarsAnd
         //When it is, it creates a new line, and starts a new one inbetween every word.
         string ParseText(string newString, float newWidth)
         {
-            float width = newWidth;
             string returnStr = string.Empty;
             String wipStr = string.Empty;
 
@@ -132,7 +131,7 @@ namespace DarkStarsAnd
 
             foreach (string word in words)
             {
-                if (font.MeasureString(wipStr + word).Length() > width * 0.9f *resScale/textScale)
+                if (font.MeasureString(wipStr + word).Length() > newWidth * 0.9f *resScale/textScale)
                 {
                     returnStr += wipStr + "\n";
                     wipStr = string.Empty;

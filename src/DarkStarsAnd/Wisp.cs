@@ -31,8 +31,8 @@ namespace DarkStarsAnd
             target = newTarget;
             vectDirection = target - start;
             offsetRadius = 10;
-            positionOffset = new Vector2(MyMathHelper.RandomInt((int)-offsetRadius, (int)offsetRadius),
-                MyMathHelper.RandomInt((int)-offsetRadius, (int)offsetRadius));
+            positionOffset = new Vector2(MyMathHelper.RandomInt(-offsetRadius, offsetRadius),
+                MyMathHelper.RandomInt(-offsetRadius, offsetRadius));
             position += positionOffset;
             radians = (float)Math.Atan2(vectDirection.X, -vectDirection.Y);
             origin = new Vector2(0, sprite.Height / 2);
@@ -51,7 +51,7 @@ namespace DarkStarsAnd
             start = newStart;
             target = newTarget;
             vectDirection = target - start;
-            msLived += (float)gameTime.ElapsedGameTime.Milliseconds;
+            msLived += gameTime.ElapsedGameTime.Milliseconds;
             radians = (float)Math.Atan2(vectDirection.X, -vectDirection.Y);
 
 
