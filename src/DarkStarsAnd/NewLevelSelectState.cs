@@ -149,7 +149,7 @@ namespace DarkStarsAnd
             List<string> decryptedList = new List<string>();
             decryptedList.Add(Encryption.Decrypt(encryptedList[0], myKey));  //0th is game levels locks
             decryptedList.Add(Encryption.Decrypt(encryptedList[1], myKey));  //1st entry is the score of each level
-            decryptedList.Add(Encryption.Decrypt(encryptedList[2], myKey));  //2nd entry is the number of brains killed per level.
+            decryptedList.Add(Encryption.Decrypt(encryptedList[2], myKey));  //2nd entry is the maw score of each level.
 
             //turn these into a list of ints
             List<int> levelLocksList = new List<int>();
@@ -240,10 +240,10 @@ namespace DarkStarsAnd
 
             //brainsKilled saved information
             brainsKilled = 0;
-            List<int> tempIntList;
-            tempIntList = new List<int>();
-            tempIntList = ScriptParser.ParseToIntList(Encryption.Decrypt(encryptedList[3], myKey));
-            foreach (int i in tempIntList)
+            List<int> brainsKilledList;
+            brainsKilledList = new List<int>();
+            brainsKilledList = ScriptParser.ParseToIntList(Encryption.Decrypt(encryptedList[3], myKey));
+            foreach (int i in brainsKilledList)
             {
                 brainsKilled += i;
             }
@@ -306,17 +306,17 @@ namespace DarkStarsAnd
             for (int i = 1; i < 13; i++)
             {
                 string spriteName = "Buttons/level" + i + "PreviewSprite";
-                Texture2D tempSprite;
+                Texture2D previewSprite;
                 if (i == 11) //that is, the arcade level
                 {
-                    tempSprite = contentManager.Load<Texture2D>("Ships/transparent ship");
+                    previewSprite = contentManager.Load<Texture2D>("Ships/transparent ship");
                 }                
                 else
                 {
-                    tempSprite = contentManager.Load<Texture2D>(spriteName);
+                    previewSprite = contentManager.Load<Texture2D>(spriteName);
                 }
                 
-                levelPreviewsList.Add(tempSprite);
+                levelPreviewsList.Add(previewSprite);
             }
 
             //populating gameplay, background, and story script lists with text files. 
@@ -333,9 +333,7 @@ namespace DarkStarsAnd
                 //for arcade sized buttons
                 Vector2 buttonPos = new Vector2(_width * 0.5f + (_width * 0.7f) * (i - 1), _height * 0.345f);
                 
-                int tempIndex = i;
-
-                levelButtons.Add(new LevelSelectButton(buttonPos, levelPreviewsList[i - 1], 1.0f, new Vector2(1.5f * resScale, 1.5f * resScale), tempIndex, !levelLocksBoolList[i - 1])); 
+                levelButtons.Add(new LevelSelectButton(buttonPos, levelPreviewsList[i - 1], 1.0f, new Vector2(1.5f * resScale, 1.5f * resScale), i, !levelLocksBoolList[i - 1])); 
             }
 
             indexFromButton = 0;
@@ -601,7 +599,6 @@ namespace DarkStarsAnd
         #region Parsing for Draw
         string ParseText(string newString, float newWidth)
         {
-            float newLength = newWidth;
             string parsedString = string.Empty;
             string parseIn = string.Empty;
 
