@@ -58,7 +58,6 @@ namespace DarkStarsAnd
             locked = newLocked;
             backgroundSprite = newSprite;
             vectScale = newVectScale;
-            backgroundSprite = newSprite;
             levelButtonBoxSprite = contentManager.Load<Texture2D>("Buttons/levelPreviewSprite");
             glowMaxOpacity = 1f;
             glowMinOpacity = 0f;

@@ -142,8 +142,6 @@ namespace DarkStarsAnd
                 storyOn = false;
             }
 
-            storyButtonTextPosition = new Vector2(_width * .2f, (_height * .66f) - resFix);
-
             temptext = "[Reset Save]";
             resetButton = new Button(new Vector2(_width * .75f, (_height * .59f) - resFix), temptext, true, testFont);
 

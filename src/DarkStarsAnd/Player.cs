@@ -277,7 +277,6 @@ namespace DarkStarsAnd
 
         public void Update(GameTime gameTime, List<InputSnapshot> newInputs)
         {
-            float seconds = (float)gameTime.ElapsedGameTime.Milliseconds / 1000;
             inputs = newInputs;
             msSinceClicked += gameTime.ElapsedGameTime.Milliseconds;
             
@@ -387,7 +386,7 @@ namespace DarkStarsAnd
         {
             if (instantaneousVelocity.X < -0.8f * resScale)
             { 
-                shipSprite = shipSprite = bankLeftSprite;
+                shipSprite = bankLeftSprite;
             }
             else if (instantaneousVelocity.X > 0.8f * resScale)
             {

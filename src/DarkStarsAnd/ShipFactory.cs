@@ -150,7 +150,6 @@ namespace DarkStarsAnd
             finalBossSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss3_sprite");
             finalBossTentacleRightSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss_tent_right_sprite");
             finalBossTentacleLeftSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss_tent_left_sprite");
-            finalBossTentacleLeftSprite = contentManager.Load<Texture2D>("Ships/Meat/final_boss_tent_left_sprite");
             boneFanSprite = contentManager.Load<Texture2D>("Ships/Meat/bone_star_sprite");
 
             angelSprite = contentManager.Load<Texture2D>("Ships/Samurai/angel");
