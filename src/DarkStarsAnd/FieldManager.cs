@@ -487,9 +487,9 @@ namespace DarkStarsAnd
             }
             if (laserCannons.Count > 0)
             {
-                foreach (LaserCannon les in laserCannons)
+                foreach (LaserCannon laserCannon in laserCannons)
                 {
-                    les.Update(gameTime);
+                    laserCannon.Update(gameTime);
                 }
             }
             if (souls.Count > 0)
