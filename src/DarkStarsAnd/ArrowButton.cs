@@ -20,8 +20,8 @@ namespace DarkStarsAnd
         {
             buttonSprite = newTexture;
             position = newPosition;
-            buttonScale = 3 * resScale;
-            origScale = 3 * resScale;
+            buttonScale = 1.5f * resScale;
+            origScale = 1.5f * resScale;
             spriteOrigin = new Vector2(buttonSprite.Width * .5f, buttonSprite.Height * .5f);
 
         }

@@ -120,7 +120,7 @@ namespace DarkStarsAnd
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(backgroundSprite, backgroundPosition, null, Color.White * backgroundOpacity, 0,
+            spriteBatch.Draw(backgroundSprite, backgroundPosition, null, Color.White * backgroundOpacity, backgroundRadians,
                          backgroundOrigin, backgroundScale, SpriteEffects.None, 0);
 
             foreach(Animation flicker in flickers)

@@ -306,7 +306,7 @@ namespace DarkStarsAnd
             explosionRadiusSpeed = _width;
             numOfSparks = 20;
             playerShockwaveScale = .5f;
-            playerShockwaveOrigin = new Vector2(shockwaveSprite.Width * .5f, shockwaveSprite.Height * .5f);
+            playerShockwaveOrigin = new Vector2(playerShockwaveSprite.Width * .5f, playerShockwaveSprite.Height * .5f);
             playerExplosionsRadius = 0;
             deathSnapshotTaken = false;
             playerExplosions = new List<Animation>();
@@ -800,7 +800,7 @@ namespace DarkStarsAnd
                                 else
                                 {
                                     player.IsAlive = false;
-                                    explosionEffect.Play(.3f*VolumeControl.MusicVolume, -.5f, 0);
+                                    explosionEffect.Play(.3f*VolumeControl.EffectVolume, -.5f, 0);
                                 }
                             }
                         }
@@ -896,7 +896,7 @@ namespace DarkStarsAnd
                             else
                             {
                                 player.IsAlive = false;
-                                explosionEffect.Play(.3f * VolumeControl.MusicVolume, -.5f, 0);
+                                explosionEffect.Play(.3f * VolumeControl.EffectVolume, -.5f, 0);
                             }
                             i = bullets.Count;
                         }

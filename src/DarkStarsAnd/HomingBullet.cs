@@ -109,7 +109,8 @@ namespace DarkStarsAnd
 
             position.X += speed * ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * (float)Math.Cos(MathHelper.ToRadians(headingDegrees));
             position.Y += speed * ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * (float)-Math.Sin(MathHelper.ToRadians(headingDegrees));
-            if (scale < maxScale)
+            radianHeading = -MathHelper.ToRadians(headingDegrees) - MathHelper.PiOver2;
+            if (!isDisabled && scale < maxScale)
             {
                 scale += (float)(.005 * gameTime.ElapsedGameTime.Milliseconds);
             }

@@ -166,7 +166,7 @@ namespace DarkStarsAnd
         {
             DrawThrusters(spriteBatch, position, radianHeading);
             
-            spriteBatch.Draw(laserSprite, position, null, Color.White * 1f, radianHeading, laserOrigin, laserScale, SpriteEffects.None, 0f);
+            spriteBatch.Draw(laserSprite, position, null, Color.White * pulseOpacity, radianHeading, laserOrigin, laserScale, SpriteEffects.None, 0f);
             spriteBatch.Draw(sprite, position, null, Color.White * opacity, radianHeading, origin, resScale, SpriteEffects.None, 0f);
 
 

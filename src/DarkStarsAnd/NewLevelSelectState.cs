@@ -144,6 +144,7 @@ namespace DarkStarsAnd
                 }
                 stream.Close();
             }
+            store.Dispose();
 
             //put in a list of levels still locked or unlocked
             List<string> decryptedList = new List<string>();

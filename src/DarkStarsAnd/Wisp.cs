@@ -28,6 +28,7 @@ namespace DarkStarsAnd
             
             sprite = newSprite;
             position = newStart;
+            start = newStart;
             target = newTarget;
             vectDirection = target - start;
             offsetRadius = 10;
