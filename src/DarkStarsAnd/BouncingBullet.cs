@@ -77,7 +77,7 @@ namespace DarkStarsAnd
                     bounces--;
                     if (bounces > 0)
                     {
-                        opacity -= (bounces / originalBounces);
+                        opacity -= ((float)bounces / originalBounces);
                     }
                 }
                 if (position.X <= playWindowOrigin.X)
@@ -86,7 +86,7 @@ namespace DarkStarsAnd
                     bounces--;
                     if (bounces > 0)
                     {
-                        opacity -= (bounces / originalBounces);
+                        opacity -= ((float)bounces / originalBounces);
                     }
                 }
 
@@ -96,7 +96,7 @@ namespace DarkStarsAnd
                     bounces--;
                     if (bounces > 0)
                     {
-                        opacity -= (bounces / originalBounces);
+                        opacity -= ((float)bounces / originalBounces);
                     }
                 }
                 if (position.Y <= playWindowOrigin.Y)
@@ -105,7 +105,7 @@ namespace DarkStarsAnd
                     bounces--;
                     if (bounces > 0)
                     {
-                        opacity -= (bounces / originalBounces);
+                        opacity -= ((float)bounces / originalBounces);
                     }
                 }
             }

@@ -82,6 +82,8 @@ namespace DarkStarsAnd {
             elapsedMs = gameTime.ElapsedGameTime.Milliseconds;
             playerPosition = newPlayerPosition;
             msSinceHit += elapsedMs;
+            position = MyMathHelper.RotateAboutOrigin(gameTime, playerPosition, rotationSpeed, 
+                                                      radius, radians - MyMathHelper.DegreesToRadians(90.0f));
             lines = new Line[] {
                     new Line(position.X - (sprite.Width * 0.5f) * resScale,
                              position.Y - (sprite.Height * 0.5f) * resScale,
@@ -93,8 +95,6 @@ namespace DarkStarsAnd {
                              position.Y - (sprite.Height * 0.5f) * resScale)
             };
 
-            position = MyMathHelper.RotateAboutOrigin(gameTime, playerPosition, rotationSpeed, 
-                                                      radius, radians - MyMathHelper.DegreesToRadians(90.0f));
             radians += rotationSpeed * gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
 
         }

@@ -558,7 +558,7 @@ namespace DarkStarsAnd
 
             if (explosionAnimations.Count > 0)
             {
-                for (int i = 0; i < explosionAnimations.Count; i++)
+                for (int i = explosionAnimations.Count - 1; i >= 0; i--)
                 {
                     if (explosionAnimations[i].Finished)
                     {
@@ -568,7 +568,7 @@ namespace DarkStarsAnd
             }
             if (beams.Count > 0)
             {
-                for (int i = 0; i < beams.Count; i++)
+                for (int i = beams.Count - 1; i >= 0; i--)
                 {
                     if (beams[i].Finished)
                     {
@@ -578,7 +578,7 @@ namespace DarkStarsAnd
             }
             if (laserPoofs.Count > 0)
             {
-                for (int i = 0; i < laserPoofs.Count; i++)
+                for (int i = laserPoofs.Count - 1; i >= 0; i--)
                 {
                     if (laserPoofs[i].Finished)
                     {
@@ -589,7 +589,7 @@ namespace DarkStarsAnd
 
             if (ships.Count > 0)
             {
-                for (int i = 0; i < ships.Count; i++)
+                for (int i = ships.Count - 1; i >= 0; i--)
                 {
                     if (!ships[i].IsActive)
                     {
@@ -599,7 +599,7 @@ namespace DarkStarsAnd
             }
             if (bullets.Count > 0)
             {
-                for (int i = 0; i < bullets.Count; i++)
+                for (int i = bullets.Count - 1; i >= 0; i--)
                 {
                     if (!bullets[i].IsActive)
                     {
@@ -609,7 +609,7 @@ namespace DarkStarsAnd
             }
             if (laserCannons.Count > 0)
             {
-                for (int i = 0; i < laserCannons.Count; i++)
+                for (int i = laserCannons.Count - 1; i >= 0; i--)
                 {
                     if (!laserCannons[i].IsActive)
                     {
@@ -619,7 +619,7 @@ namespace DarkStarsAnd
             }
             if (souls.Count > 0)
             {
-                for (int i = 0; i < souls.Count; i++)
+                for (int i = souls.Count - 1; i >= 0; i--)
                 {
                     if (!souls[i].IsActive)
                     {
@@ -629,7 +629,7 @@ namespace DarkStarsAnd
             }
             if (rings.Count > 0)
             {
-                for (int i = 0; i < rings.Count; i++)
+                for (int i = rings.Count - 1; i >= 0; i--)
                 {
                     if (!rings[i].IsActive)
                     {
@@ -640,7 +640,7 @@ namespace DarkStarsAnd
 
             if (dyingSouls.Count > 0)
             {
-                for (int i = 0; i < dyingSouls.Count; i++)
+                for (int i = dyingSouls.Count - 1; i >= 0; i--)
                 {
                     if (!dyingSouls[i].IsActive)
                     {
@@ -652,7 +652,7 @@ namespace DarkStarsAnd
 
             if (halos.Count > 0)
             {
-                for (int i = 0; i < halos.Count; i++)
+                for (int i = halos.Count - 1; i >= 0; i--)
                 {
                     if (!halos[i].Active)
                     {
@@ -1002,7 +1002,7 @@ namespace DarkStarsAnd
                         a.Update(gameTime);
                     }
 
-                    for (int i = 0; i < playerExplosions.Count; i++)
+                    for (int i = playerExplosions.Count - 1; i >= 0; i--)
                     {
                         if (playerExplosions[i].Finished)
                         {

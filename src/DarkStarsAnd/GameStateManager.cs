@@ -126,7 +126,7 @@ namespace DarkStarsAnd
 
         public static Vector2 GetTouchScale(Vector2 input)
         {
-            return new Vector2(input.X * ((float)_width / bounds.Width), input.Y * ((float)_width / bounds.Width));
+            return new Vector2((input.X - dst.X) * ((float)_width / dst.Width), input.Y * ((float)_width / dst.Width));
         }
 
 

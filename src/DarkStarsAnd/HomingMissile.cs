@@ -102,7 +102,7 @@ namespace DarkStarsAnd
 
         Vector2 ProjectTarget(Vector2 targetPos, Vector2 targetInstantVeloc, Vector2 missilePosition, float elapsedMS)
         {
-            float distToTarget = MyMathHelper.CalculateDistance(targetPosition, missilePosition);
+            float distToTarget = MyMathHelper.CalculateDistance(targetPos, missilePosition);
             float distConstraint = distToTarget > _width ? _width : distToTarget;
             float msToTarget = 500f * (distConstraint/_width);
 

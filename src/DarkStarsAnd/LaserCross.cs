@@ -35,7 +35,6 @@ namespace DarkStarsAnd
 
         float msBlinkThreshold;
         float msSinceBlinked;
-        float blinkCounter;
 
         public LaserCross(Player newPlayer, List<Vector2> newJoints, List<Vector2> newThrusters, float newScale, float newOpacity, Texture2D newSprite,
             Animation newAnimation, FieldManager newFieldManager, GraphicsDevice newGraphicsDevice, ContentManager newContent,
@@ -239,7 +238,7 @@ namespace DarkStarsAnd
             {
                 blinkCounter = 1;
             }
-            else if (blinkCounter > 0 && opacity >= 1)
+            if (blinkCounter > 0 && opacity >= 1)
             {
                 spriteBatch.Draw(sprite, position, null, Color.Crimson, radianHeading, origin, scale, SpriteEffects.None, 0f);
                 blinkCounter--;

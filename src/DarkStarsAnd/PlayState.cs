@@ -382,7 +382,7 @@ namespace DarkStarsAnd
 						skull.Update(gameTime);
 					}
 
-					msSinceSkullsLaunched += (gameTime.ElapsedGameTime.Milliseconds / 1000f);
+					msSinceSkullsLaunched += gameTime.ElapsedGameTime.Milliseconds;
 
 					Vector2 newSpot = new Vector2(0, 0);
 					do
@@ -390,9 +390,13 @@ namespace DarkStarsAnd
 						newSpot = new Vector2(MyMathHelper.RandomFloat(-_width * 0.3f, _width * 1.3f), MyMathHelper.RandomFloat(-_height * 0.3f, _height * 1.3f));
 					} while (newSpot.X > (-_width * 0.1f) && newSpot.X < (_width * 1.1f) && newSpot.Y > (-_height * 0.1f) && newSpot.Y < (_height * 1.1f));
 
-					for (int i = MyMathHelper.RandomInt(0, 3); i >= 0; i--)
+					if (msSinceSkullsLaunched >= msSkullsLaunchThreshold)
 					{
-						skulls.Add(new Skull(skullSprite, newSpot));
+						msSinceSkullsLaunched = 0;
+						for (int i = MyMathHelper.RandomInt(0, 3); i >= 0; i--)
+						{
+							skulls.Add(new Skull(skullSprite, newSpot));
+						}
 					}
                     #endregion
 

@@ -111,7 +111,7 @@ namespace DarkStarsAnd
         public float MawEnergy
         {
             get { return mawEnergy; }
-            set { if (mawEnergy < maxMawEnergy)
+            set { if (value <= maxMawEnergy)
                     mawEnergy = value; }
         }
 
@@ -292,7 +292,7 @@ namespace DarkStarsAnd
                     evilWisps[i].Active = false;
                 }
             }
-            for (int i = 0; i < freeWisps.Count(); i++)
+            for (int i = freeWisps.Count() - 1; i >= 0; i--)
             {
                 if (freeWisps[i].Active)
                 {
@@ -306,10 +306,6 @@ namespace DarkStarsAnd
             {
                 deathAnimationCounter++;
                 explosionAnimation.Update(gameTime, position, 0);
-            }
-            if (playerHealingAnimation != null)
-            {
-                playerHealingAnimation.Update(gameTime, position, 0);
             }
             if (IsAlive)
             {

@@ -171,15 +171,19 @@ namespace DarkStarsAnd
                 }
                 foreach (Skull s in this.skulls)
                     s.Update(gameTime);
-                this.msSinceSkullsLaunched += gameTime.ElapsedGameTime.Milliseconds / 1000f;
+                this.msSinceSkullsLaunched += gameTime.ElapsedGameTime.Milliseconds;
                 Vector2 pos = new Vector2(0f, 0f);
                 do
                 {
                     pos = new Vector2(MyMathHelper.RandomFloat(-_width*.3f, _width * 1.3f), _height*-0.2f);
                 } while (pos.X > 0f - _width*.1f && pos.X < _width * 1.1f && pos.Y > 0f - _height*.1f && pos.Y < _height * 1.1f);
 
-                for (int i = MyMathHelper.RandomInt(0, 3); i >= 0; i--)
-                    this.skulls.Add(new Skull(this.skullSprite, pos));
+                if (this.msSinceSkullsLaunched >= this.msSkullsLaunchThreshold)
+                {
+                    this.msSinceSkullsLaunched = 0f;
+                    for (int i = MyMathHelper.RandomInt(0, 3); i >= 0; i--)
+                        this.skulls.Add(new Skull(this.skullSprite, pos));
+                }
             }
         }
 

@@ -122,7 +122,7 @@ namespace DarkStarsAnd
                 eyesClosing.Update(gameTime);
             }
 
-            for (int x = 0; x < embers.Count; x++)
+            for (int x = embers.Count - 1; x >= 0; x--)
             {
                 if (embers[x].Finished == true)
                 {

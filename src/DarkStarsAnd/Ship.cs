@@ -194,7 +194,7 @@ namespace DarkStarsAnd
 
 		public Vector2 Velocity
 		{
-			get { return position - previousPosition; }
+			get { return instantaneousSpeed; }
 		}
 
 		public float RadianHeading

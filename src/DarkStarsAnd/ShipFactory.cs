@@ -193,6 +193,7 @@ namespace DarkStarsAnd
 
             sprite = null;
             animation = null;
+            shipFaction = Faction.Samurai;
             joints = new List<Vector2>();
             thrusters = new List<Vector2>();
             maxLife = Convert.ToInt32(behavior[5]);

@@ -116,8 +116,8 @@ namespace DarkStarsAnd
             else
             {
                 turnRadius = 200;
+                speed = Resolution.PlayWindowWidth / 2.5f;
             }
-            speed = Resolution.PlayWindowWidth / 2.5f;
 
             if (angleR < 0)
             {

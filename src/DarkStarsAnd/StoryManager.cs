@@ -176,7 +176,7 @@ namespace DarkStarsAnd
                 
                 int removeCounter = 0;
                 //4 here is the number of elements per storyblob of whatever script we send to it. Here, it's 4.
-                if(tempStrings.Count > 4)
+                if(tempStrings.Count >= 4)
                 {
                     //Throwing away the spawn times that have already passed
                     //when the constructor is called just after a level transition.

@@ -78,10 +78,46 @@ namespace DarkStarsAnd.Tests
 
             field.Player.Energy = field.Player.MaxEnergy / 2;
             game.Step(10);
+            field.Player.MawEnergy = field.Player.MaxMawEnergy; // all four wisps out
             game.Tap(new Vector2(240, 400));
             game.Tap(new Vector2(240, 400));
             Assert.Single(field.Rings);
             Assert.Equal(1, field.MawSpawns);
+            Assert.Equal(4, field.Player.FreeWisps.Count);
+
+            // burnt-out embers and the freed wisps, done together, leave together
+            List<Animation> embers = GameHarness.Field<List<Animation>>(field.Rings[0], "embers");
+            bool burntOutKept = false;
+            Assert.True(game.StepUntil(() => (burntOutKept |= embers.Exists(e => e.Finished)) || field.Player.FreeWisps.Count < 4, 80));
+            Assert.False(burntOutKept);
+            Assert.Empty(field.Player.FreeWisps);
+        }
+
+        [Fact]
+        public void TheMawsWispsHitWhereTheyAreDrawn()
+        {
+            Player player = GameHarness.Field(Level()).Player;
+            game.Step();
+            foreach (EvilWisp wisp in GameHarness.Field<EvilWisp[]>(player, "evilWisps"))
+            {
+                Assert.True(Vector2.Distance(wisp.Position, (wisp.Lines[0].Start + wisp.Lines[0].End) / 2) < 0.01f);
+            }
+        }
+
+        [Fact]
+        public void TheShipsHealingGlowKeepsItsPaceWhileTheShipCannotBeHurt()
+        {
+            FieldManager field = GameHarness.Field(Level());
+            Animation glow = GameHarness.Field<Animation>(field.Player, "playerHealingAnimation");
+            int changes = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                int frame = GameHarness.Field<int>(glow, "currentFrame");
+                game.Step();
+                changes += GameHarness.Field<int>(glow, "currentFrame") != frame ? 1 : 0;
+            }
+            Assert.True(field.MsSincePlayerHit < field.MsPlayerInvulnerabilityDelay);
+            Assert.Equal(2, changes);
         }
 
         [Fact]
@@ -102,8 +138,20 @@ namespace DarkStarsAnd.Tests
             game.Step(10);
             Assert.Equal(field.GetNode(12, 10).X, ship.Position.X, 1);
             Assert.InRange(ship.Position.Y, field.GetNode(12, 10).Y, field.GetNode(12, 30).Y);
+            Assert.True(ship.Velocity.Y > 0);
 
             Assert.True(game.StepUntil(() => field.Ships.Count == 0, 40));
+        }
+
+        [Fact]
+        public void ShipsThatLeaveTogetherAreGoneTogether()
+        {
+            string kite = "royal_kite;12,0 12,10 12,30 12,61;catmull;0;500;10;1;true;-;true";
+            FieldManager field = GameHarness.Field(Level("0", kite, noShots, "0", kite, noShots));
+            game.Step(2);
+            Assert.Equal(2, field.Ships.Count);
+            Assert.True(game.StepUntil(() => field.Ships.Count < 2, 60));
+            Assert.Empty(field.Ships);
         }
 
         [Fact]
@@ -152,6 +200,31 @@ namespace DarkStarsAnd.Tests
             Assert.True(after.R > 150 && after.G < 100 && after.B < 100, after.ToString());
         }
 
+        // a laser cross blinks crimson when hit, its laser (on at 2 s, the level faded in) empties both bars, and converted
+        // it is still drawn, tinted
+        [Fact]
+        public void ALaserCrossBlinksWhenHitLasersTheShipAndStaysInSightConverted()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_cross;22,0 22,20 22,22 22,61;fixed;0;4000;10;1;true;-;true", "2000;pinkball;1;down;0.3;1"));
+            Player player = field.Player;
+            player.GodMode = true;
+            Assert.True(game.StepUntil(() => field.Ships.Count > 0 && field.Ships[0].LaserOn, 60));
+            Ship cross = field.Ships[0];
+            cross.BlinkCounter = 5; // as a wisp's poke leaves it
+            player.MawEnergy = player.MaxMawEnergy;
+            player.Position = cross.Position + new Vector2(0, -150); // across the vertical beam
+            Assert.True(game.StepUntil(() => player.Lasered, 2)); // collisions are checked every other frame
+            Assert.Equal(0, player.MawEnergy);
+            Color hit = game.Pixel((cross.Position.X + 20) / 480, cross.Position.Y / 800);
+
+            player.Position = new Vector2(240, 700);
+            cross.Life = 0;
+            game.Step(20);
+            Color converted = game.Pixel((cross.Position.X + 20) / 480, cross.Position.Y / 800);
+            Assert.True(hit.R > 150 && hit.G < 100 && hit.B < 100, hit.ToString());
+            Assert.True(converted.R > 150 && converted.G < 100 && converted.B < 100, converted.ToString());
+        }
+
         [Fact]
         public void AShipFlashesItsGunsColourBeforeItFires()
         {
@@ -186,6 +259,41 @@ namespace DarkStarsAnd.Tests
             game.Step(4);
             Assert.NotEmpty(field.Bullets);
             Assert.All(field.Bullets, b => Assert.True(b.Position.Y >= gun.Y));
+        }
+
+        // a bouncing bullet fades at each bounce by the share of its bounces it has left
+        [Fact]
+        public void ABouncingBulletFadesAsItBounces()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "royal_kite;22,0 22,10 22,12 22,14 22,61;fixed;0;3000;10;1;true;-;true", noShots));
+            game.Step(2);
+            Fire(field, ";pinkball;1;right bouncing;1;3");
+            Bullet bullet = Assert.Single(field.Bullets);
+            Assert.True(game.StepUntil(() => GameHarness.Field<Vector2>(bullet, "direction").X < 0, 40));
+            Assert.Equal(1 - 2f / 3, bullet.Opacity, 2);
+        }
+
+        // a homing missile leads a moving ship by as far as the ship is from it: not at all when on it
+        [Fact]
+        public void AHomingMissileLeadsAMovingShipByItsDistance()
+        {
+            FieldManager field = GameHarness.Field(Level("0", "homing_missile;22,0 22,10 22,12 22,14 22,61;fixed;20;3000;10;1;true;-;true", noShots));
+            game.Step(2);
+            Ship missile = field.Ships[0];
+            Vector2 target = missile.Position;
+            missile.Update(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromMilliseconds(50)), target, new Vector2(5, 0));
+            Assert.Equal(target, GameHarness.Field<Vector2>(missile, "projectedTarget"));
+        }
+
+        [Fact]
+        public void AnAsteroidAfterAnEldritchShipExplodesAsAnyAsteroid()
+        {
+            string asteroid = "asteroid_small;5,0 5,10 5,40 5,61;catmull;0;3000;0;1;false;-;false";
+            FieldManager field = GameHarness.Field(Level("0", asteroid, noShots, "0", "eldritch_manta;22,0 22,10 22,12 22,61;fixed;0;3000;10;1;true;-;true", noShots, "0", asteroid, noShots));
+            game.Step(2);
+            Assert.Equal(3, field.Ships.Count);
+            Assert.Equal(Ship.Faction.Eldritch, field.Ships[1].ShipFaction);
+            Assert.Equal(field.Ships[0].ShipFaction, field.Ships[2].ShipFaction);
         }
 
         // a bullet put out, as the Maw's ring puts bullets out, shrinks away and leaves the field

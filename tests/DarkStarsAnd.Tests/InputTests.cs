@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -23,6 +24,21 @@ namespace DarkStarsAnd.Tests
         private static bool Has(InputSnapshot.TranslatedInput input, List<InputSnapshot> snapshots)
         {
             return InputTranslator.Contains(input, snapshots);
+        }
+
+        // on a screen wider than the game's, the play window is centred and a touch maps into it
+        [Fact]
+        public void OnAWideScreenATouchMapsIntoTheCentredPlayWindow()
+        {
+            GraphicsDevice device = game.Game.GraphicsDevice;
+            Viewport phone = device.Viewport;
+            device.Viewport = new Viewport(0, 0, 720, 720);
+            new GameStateManager(game.Game.Content, device, new Activity1());
+            Vector2 corner = GameStateManager.GetTouchScale(new Vector2(144, 720));
+            device.Viewport = phone;
+            new GameStateManager(game.Game.Content, device, new Activity1());
+            Assert.Equal(0, corner.X, 1);
+            Assert.Equal(800, corner.Y, 1);
         }
 
         [Fact]

@@ -153,9 +153,19 @@ namespace DarkStarsAnd.Tests
             int score = FieldManager.TotalScore;
 
             Assert.True(score > 0);
+            Assert.InRange(GameHarness.Field<List<Skull>>(play, "skulls").Count, 1, 24); // one to four every half second
             GameState select = game.Top;
             Assert.False(GameHarness.Field<List<LevelSelectButton>>(select, "levelButtons")[1].Locked);
             Assert.Equal(score.ToString(), GameHarness.Field<List<string>>(select, "levelScores")[0]);
+        }
+
+        [Fact]
+        public void AStoryOfOneDialogueBoxShowsIt()
+        {
+            game.Restart();
+            ScriptParser.ReplaceLine(8, "on");
+            game.Play(0, new List<string>(), null, new List<string>() { "500", "brain", "a line", "left" });
+            Assert.True(game.StepUntil(() => game.Top is DialogueState, 60));
         }
 
         private PlayState StartFromTheLevelSelect(int level)

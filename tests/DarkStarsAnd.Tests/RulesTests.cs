@@ -123,6 +123,19 @@ namespace DarkStarsAnd.Tests
             Assert.False(soul.IsActive);
         }
 
+        // a soul flies to the ship, faster once within a fifth of the field's width of it
+        [Fact]
+        public void ASoulSpeedsUpNearTheShip()
+        {
+            Vector2 start = new Vector2(240, 400);
+            Soul near = new Soul(sheet, sheet, start, null);
+            Soul far = new Soul(sheet, sheet, start, null);
+            near.Update(Ms(100), start + new Vector2(0, 90));
+            far.Update(Ms(100), start + new Vector2(0, 300));
+            Assert.Equal(48, Vector2.Distance(start, near.Position), 1);
+            Assert.Equal(19.2, Vector2.Distance(start, far.Position), 1);
+        }
+
         [Fact]
         public void ASkullLaunchedFromOffTheScreenFliesOntoIt()
         {
